@@ -1,6 +1,5 @@
 using Belvotix.Mobile.View;
 using Belvotix.Mobile.View.Account;
-using Belvotix.Mobile.ViewModel.Account;
 using Plugin.Connectivity;
 using System;
 using System.Threading.Tasks;

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 using Belvotix.Mobile;
 using Belvotix.Mobile.Models;
 
-using static Belvotix.Mobile.pubClass;
+using static pubClass;
 
 namespace Belvotix.Mobile.Services
 {

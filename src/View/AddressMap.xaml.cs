@@ -7,6 +7,7 @@ using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
+using Position = Naxam.Controls.Mapbox.Forms.Position;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;

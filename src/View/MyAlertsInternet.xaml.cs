@@ -1,12 +1,9 @@
 using System;
-using Belvotix.Mobile.ViewModel;
 using Belvotix.Mobile.Services;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Animations;
 
-using Belvotix.Mobile.Database;
-using ValdeRex.Mobile.Services;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -37,7 +37,7 @@ namespace Belvotix.Mobile.View
             IsBusy = false;
             Content.IsEnabled = true;
 
-            lblAmount.Text = amount.En2Fa() + " تومان";
+            lblAmount.Text = pubClass.En2Fa(amount) + " تومان";
         }
 
         protected override bool OnBackButtonPressed()
@@ -103,7 +103,7 @@ namespace Belvotix.Mobile.View
 
                     Settings.Did = sd[0].DId;
 
-                    lblAmount.Text = sd[0].DisCount.En2Fa() + " تومان";
+                    lblAmount.Text = pubClass.En2Fa(sd[0].DisCount) + " تومان";
                 }
                 catch
                 {
@@ -224,7 +224,7 @@ namespace Belvotix.Mobile.View
 
                                     MyAlertsForm alertPopup = new MyAlertsForm("خطا:", resReg[0].Message + " - شماره سفارش: " + resReg[0].OrderId, "ادامه", "error");
 
-                                    await Navigation.PushAsync(new Realized(resReg[0].OrderId.Fa2En()));
+                                    await Navigation.PushAsync(new Realized(pubClass.Fa2En(resReg[0].OrderId)));
                                     imgCart.Source = "b" + Settings.NumItems + ".png";
 
                                     IsBusy = false;

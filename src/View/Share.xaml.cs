@@ -1,5 +1,4 @@
 using Belvotix.Mobile.Helpers;
-using Belvotix.Mobile.Model;
 using System;
 using System.Linq;
 using Xamarin.Forms;

@@ -7,7 +7,6 @@ using Belvotix.Mobile.Models;
 using System.Net.NetworkInformation;
 using Rg.Plugins.Popup.Services;
 using Belvotix.Mobile.Services;
-using Belvotix.Mobile.Interface;
 using static Belvotix.Mobile.Models.MessageModel;
 using System.Net.Http;
 using Belvotix.Mobile.Helpers;

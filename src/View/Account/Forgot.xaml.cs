@@ -1,7 +1,5 @@
 using Belvotix.Mobile.Models;
 using Belvotix.Mobile.Services;
-using Belvotix.Mobile.View.Admin;
-using Belvotix.Mobile.View.User;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using pubClass;
+using static pubClass;
 using Belvotix.Mobile.Services;
 using Belvotix.Mobile.Models;
 using Xamarin.Forms;
