@@ -7,7 +7,7 @@ public class pubClass
     #region<URL>
     public class GetUrl
     {
-        public static string BaseApiAddress { get { return "http://api.service.example/"; } }
+        public static string BaseApiAddress { get { return Environment.GetEnvironmentVariable("BASE_API_ADDRESS") ?? "http://api.service.example/"; } }
     }
     #endregion
     #region<Token>

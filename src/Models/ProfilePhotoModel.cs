@@ -1,9 +1,7 @@
-using System.IO;
-
 namespace Belvotix.Mobile.Models
 {
    /// <summary>
-   /// Upload of a member photo; the stream is held, not copied.
+   /// Upload of a member photo; the picture's bytes go in the JSON body as base64.
    /// </summary>
    public class ProfilePhotoModel
     {
@@ -15,6 +13,6 @@ namespace Belvotix.Mobile.Models
         /// کد عضویت کاربر
         /// </summary>
         public long MemId { get; set; }
-        public Stream Photo { get; set; }
+        public byte[] Photo { get; set; }
     }
 }

@@ -422,11 +422,12 @@ namespace Belvotix.Mobile.View
 
             if (photoStream != null)
             {
-                // The same stream feeds both the image preview and the upload model, so both read
-                // from one stream object.
+                // The picture is read once; the preview and the upload each use its bytes.
+                var photoBytes = new MemoryStream();
+                await photoStream.CopyToAsync(photoBytes);
                 imgUser.Source = ImageSource.FromStream(() =>
                 {
-                    return photoStream;
+                    return new MemoryStream(photoBytes.ToArray());
                 });
 
                 // Source was just set from a non-null stream, so this check always passes.
@@ -438,7 +439,7 @@ namespace Belvotix.Mobile.View
                         {
                             Token = pubClass.GetToken.BaseApiToken,
                             MemId = long.Parse(Settings.MemberId.Trim()),
-                            Photo = photoStream
+                            Photo = photoBytes.ToArray()
                         };
 
                         this.Content.IsEnabled = false;

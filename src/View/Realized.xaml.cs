@@ -36,7 +36,7 @@ namespace Belvotix.Mobile.View
             this.webPage.HeightRequest = 620;
             // The order id is lower-cased before "bro-" is removed, so a prefix in any letter case
             // is stripped, e.g. "BRO-123" becomes "123".
-            this.webPage.Source = "https://payment.store.example/order/ordersubmited.aspx?orderid="+orderId.ToLower().Replace("bro-", "");
+            LoadMessage(orderId.ToLower().Replace("bro-", ""));
             
             this.IsBusy=false;
             this.Content.IsEnabled=true;
