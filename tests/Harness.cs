@@ -23,7 +23,7 @@ namespace Belvotix.Mobile.Tests
 {
     /// <summary>
     /// The server stand-in on a free port of 127.0.0.1, started once for the whole run, with the
-    /// SMS it prints; the app's settings in a file of the run's own.
+    /// SMS it prints.
     /// </summary>
     public static class TestServer
     {
@@ -63,7 +63,6 @@ namespace Belvotix.Mobile.Tests
             Assert.True(listening.Wait(TimeSpan.FromSeconds(60)), "the server stand-in did not start");
             var url = $"http://127.0.0.1:{port}/";
             Environment.SetEnvironmentVariable("BASE_API_ADDRESS", url);
-            Environment.SetEnvironmentVariable("APP_SETTINGS_FILE", Path.Combine(Path.GetTempPath(), $"belvotix-tests-{port}.json"));
             return url;
         }
 
@@ -116,7 +115,8 @@ namespace Belvotix.Mobile.Tests
         protected AppTest()
         {
             _ = TestServer.Address;
-            File.Delete(Environment.GetEnvironmentVariable("APP_SETTINGS_FILE"));
+            // A settings file of the test's own: what an earlier test's app still writes goes to its file.
+            Environment.SetEnvironmentVariable("APP_SETTINGS_FILE", Path.Combine(Path.GetTempPath(), "belvotix-tests", Guid.NewGuid() + ".json"));
             CrossConnectivity.Current.IsConnected = true;
         }
 

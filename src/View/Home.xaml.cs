@@ -122,8 +122,8 @@ namespace Belvotix.Mobile.View
         }
         /// <summary>
         /// Refreshes the cart count only when a member is logged in (MemberId is not blank). This
-        /// is async void, so callers do not wait for it. The cart image set right after the call
-        /// may still show the old NumItems.
+        /// is async void, so callers do not wait for it; the cart image is set again once the
+        /// count has arrived.
         /// </summary>
         public async void LoadReviewOrder()
         {
@@ -143,7 +143,7 @@ namespace Belvotix.Mobile.View
                     {
                         Belvotix.Mobile.Helpers.Settings.NumItems = 0;
                     }
-                    
+                    imgCart.Source = "b" + Belvotix.Mobile.Helpers.Settings.NumItems.ToString() + ".png";//numeric of basket order
                 }
                 catch
                 {
@@ -227,9 +227,8 @@ namespace Belvotix.Mobile.View
 
                         };
                         btn[i].Clicked += (sender, EventArgs) => { btnEvent_click(sender, EventArgs, cat_id, numlbl); };
-                        // On the first load, a category marked active and the button at index
-                        // active (0) can both be highlighted. Each of them then calls
-                        // LoadProducts, and whichever response arrives last fills the grid.
+                        // On the first load, the category marked active is highlighted and
+                        // loaded; the button at index active (0) only when none is marked.
                         if (lvl == 0)
                         {
                             if (Category[i].Active.ToLower() == "active")
@@ -238,7 +237,7 @@ namespace Belvotix.Mobile.View
                                 btn[i].TextColor = Color.FromHex("#ffffff");
                                 LoadProducts(Category[i].CatId.ToString());
                             }
-                            else if (active == i)
+                            else if (active == i && !Category.Any(c => c.Active.ToLower() == "active"))
                             {
                                 btn[i].BackgroundColor = Color.FromHex("#54a0fe");
                                 btn[i].TextColor = Color.FromHex("#ffffff");
