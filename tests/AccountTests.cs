@@ -69,8 +69,6 @@ namespace Belvotix.Mobile.Tests
             return moves;
         }
 
-        static bool Visible(Element page, string name) => Phone.Invoke(() => page.FindByName<VisualElement>(name).IsVisible);
-
         [Fact]
         public void Register_posts_the_member_and_a_new_mobile_opens_Active_with_the_code_boxes()
         {

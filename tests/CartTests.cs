@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using AndroidPhone;
 using Belvotix.Mobile.Helpers;
 using Belvotix.Mobile.Models;
@@ -159,13 +158,9 @@ namespace Belvotix.Mobile.Tests
         // ---- arranging and reading ----
 
         static void AddToCart(int prodId, string serIds) =>
-            Assert.Equal("118", (string)TestServer.Post("api/AddToCart/Set", new { MemId = long.Parse(Settings.MemberId), ProdId = prodId, SerIds = serIds })["status"]);
+            Assert.Equal("118", (string)TestServer.Post("api/AddToCart/Set", new { MemId, ProdId = prodId, SerIds = serIds })["status"]);
 
-        static JObject Cart()
-        {
-            using var http = new HttpClient();
-            return JObject.Parse(http.GetStringAsync(TestServer.Address + "api/ViewCart/Get/" + Settings.MemberId).Result);
-        }
+        static JToken Cart() => TestServer.Get("api/ViewCart/Get/" + Settings.MemberId);
 
         static string Badge(Page page) => Phone.Invoke(() => ((FileImageSource)Named<Image>(page, "imgCart").Source).File);
 

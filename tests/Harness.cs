@@ -12,6 +12,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using AndroidPhone;
 using Belvotix.Mobile.Helpers;
+using Belvotix.Mobile.View;
 using Newtonsoft.Json.Linq;
 using Plugin.Connectivity;
 using Xamarin.Forms;
@@ -79,6 +80,12 @@ namespace Belvotix.Mobile.Tests
 
         public static int SmsCount(string mobile) => sms.Count(l => l.StartsWith("SMS to " + long.Parse(mobile) + ":"));
 
+        public static JToken Get(string route)
+        {
+            using var http = new HttpClient();
+            return JToken.Parse(http.GetStringAsync(Address + route).Result);
+        }
+
         /// <summary>Posts as the app does and returns the reply unwrapped as the app unwraps it.</summary>
         public static JObject Post(string route, object body)
         {
@@ -129,6 +136,8 @@ namespace Belvotix.Mobile.Tests
 
         protected static T Page<T>() where T : Page => Phone.WaitForPage<T>();
 
+        protected static long MemId => long.Parse(Settings.MemberId);
+
         protected static T Popup<T>() where T : Rg.Plugins.Popup.Pages.PopupPage => Phone.WaitForPopup<T>();
 
         protected static T Named<T>(Element root, string name) where T : Element => Phone.Invoke(() => root.FindByName<T>(name));
@@ -152,6 +161,17 @@ namespace Belvotix.Mobile.Tests
 
         /// <summary>Closes the popup on top (its button), waiting for one first.</summary>
         protected static void ClosePopup() => Phone.Invoke(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync());
+
+        protected static bool Visible(Element page, string name) => Phone.Invoke(() => page.FindByName<VisualElement>(name).IsVisible);
+
+        /// <summary>Waits for a popup saying the text, and closes it.</summary>
+        protected static void PopupSays(string text)
+        {
+            Popup<MyAlertsForm>();
+            Until(() => PopupText().Contains(text), "a popup saying " + text);
+            ClosePopup();
+            Until(() => Phone.TopPopup == null, "the popup closes");
+        }
 
         /// <summary>The texts of the popup on top, joined.</summary>
         protected static string PopupText() =>

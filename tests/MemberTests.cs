@@ -8,7 +8,6 @@ using Belvotix.Mobile.Helpers;
 using Belvotix.Mobile.Models;
 using Belvotix.Mobile.Services;
 using Belvotix.Mobile.View;
-using Newtonsoft.Json.Linq;
 using Plugin.Messaging;
 using Xamarin.Forms;
 using Xunit;
@@ -23,22 +22,14 @@ namespace Belvotix.Mobile.Tests
             Assert.Empty(Phone.Errors);
         }
 
-        static string Get(string route)
-        {
-            using var http = new HttpClient();
-            return http.GetStringAsync(TestServer.Address + route).Result;
-        }
-
-        static long MemId => long.Parse(Settings.MemberId);
-
         /// <summary>Orders for the member in the settings, as the order pages make them: cart, then pay (cash or credit).</summary>
         static void Orders(int count, bool credit = false, int address = 0, int prod = 101, string services = "1")
         {
             if (address == 0)
                 address = (int)TestServer.Post("api/SaveFavAddress/Set", new { MemId, ZoneId = 111, Title = "خانه", Address = "تهران، خیابان آزادی" })["LocId"];
-            var src = JArray.Parse(Get("api/SourceDelivery/Get"))[0];
+            var src = TestServer.Get("api/SourceDelivery/Get")[0];
             string srcDate = (string)src["EnDate"], srcTime = (string)src["sTime"][0]["hTime"];
-            var dst = JArray.Parse(Get("api/DestinationDelivery/Get/" + srcDate.Replace("/", "-") + " " + srcTime.Substring(0, 5).Replace(":", "-")))[0];
+            var dst = TestServer.Get("api/DestinationDelivery/Get/" + srcDate.Replace("/", "-") + " " + srcTime.Substring(0, 5).Replace(":", "-"))[0];
             for (int i = 0; i < count; i++)
             {
                 TestServer.Post("api/AddToCart/Set", new { MemId, ProdId = prod, SerIds = services });
@@ -59,16 +50,6 @@ namespace Belvotix.Mobile.Tests
 
         static Xamarin.Forms.View Row(ListView list, int i) =>
             Phone.Invoke(() => ((ViewCell)((ITemplatedItemsView<Cell>)list).TemplatedItems[i]).View);
-
-        static bool Visible(Element page, string name) => Phone.Invoke(() => page.FindByName<VisualElement>(name).IsVisible);
-
-        static void Popup(string text)
-        {
-            Popup<MyAlertsForm>();
-            Until(() => PopupText().Contains(text), "a popup saying " + text);
-            ClosePopup();
-            Until(() => Phone.TopPopup == null, "the popup closes");
-        }
 
         [Fact]
         public void Wallet_shows_the_balance_and_pay_opens_the_top_up_page_with_the_grouped_amount()
@@ -99,7 +80,7 @@ namespace Belvotix.Mobile.Tests
             {
                 Type(page, "tbAmount", amount);
                 Click(page, "btnCredit");
-                Popup("مبلغ وارد شده نامعتبر است!");
+                PopupSays("مبلغ وارد شده نامعتبر است!");
             }
             Assert.Empty(Phone.OpenedUris);
         }
@@ -176,7 +157,7 @@ namespace Belvotix.Mobile.Tests
             Tap(Named<Image>(page, "starBlankFour"));
             Type(page, "tbDesc", "خوب بود");
             Click(page, "btnOrderRate");
-            Popup("امتیاز شما ثبت شد.");
+            PopupSays("امتیاز شما ثبت شد.");
             Page<OrdersLog>();
             Until(() => Source(list).Count == 1 && Source(list)[0] is OrdersLogs { OrderRate: 4, IsRate: false }, "the log shows the rating");
             // A rated order's image opens nothing.
@@ -191,12 +172,12 @@ namespace Belvotix.Mobile.Tests
             Orders(1);
             var page = OpenRate(out var list);
             Click(page, "btnOrderRate");
-            Popup("لطفا امتیاز 1 تا 5 را انتخاب کنید.");
+            PopupSays("لطفا امتیاز 1 تا 5 را انتخاب کنید.");
             var id = ((OrdersLogs)Source(list)[0]).OrderId;
             Assert.Equal("138", (string)TestServer.Post("api/SubmitOrderRate/Set", new { OrderId = long.Parse(id.Substring(4)), OrderRate = 5, RateDesc = "" })["status"]);
             Tap(Named<Image>(page, "starBlankThree"));
             Click(page, "btnOrderRate");
-            Popup("این سفارش قبلا امتیاز گرفته است.");
+            PopupSays("این سفارش قبلا امتیاز گرفته است.");
             Assert.Same(page, Phone.TopPage);
         }
 
@@ -253,7 +234,7 @@ namespace Belvotix.Mobile.Tests
             Type(page, "tbEmail", "maryam@example.com");
             Type(page, "tbBirthDate", "1370/05/12");
             Click(page, "btnUpdateProfile");
-            Popup("اطلاعات کاربری شما بروز رسانی شد.");
+            PopupSays("اطلاعات کاربری شما بروز رسانی شد.");
 
             var again = Phone.Invoke(() => new Profile());
             Until(() => Named<Entry>(again, "tbName").Text == "مریم", "the saved profile loaded");
@@ -272,7 +253,7 @@ namespace Belvotix.Mobile.Tests
                 Type(page, "tbNewPw1", pw);
                 Type(page, "tbNewPw2", pw);
                 Click(page, "btnUpdatePassword");
-                Popup(message);
+                PopupSays(message);
             }
             Change("9999", "5678", "رمز عبور فعلی اشتباه است.");
             Change("1234", "56", "رمز جدید و تکرار آن باید یکسان و 4 تا 6 کاراکتر باشند.");
@@ -291,9 +272,9 @@ namespace Belvotix.Mobile.Tests
             File.WriteAllBytes(photo, bytes);
             Environment.SetEnvironmentVariable("PICKED_PHOTO", photo);
             Tap(Named<Xamarin.Forms.View>(page, "imgUser"));
-            Until(() => (string)JObject.Parse(Get("api/Profile/Get/" + MemId))["Photo"] != "", "the photo uploaded");
+            Until(() => (string)TestServer.Get("api/Profile/Get/" + MemId)["Photo"] != "", "the photo uploaded");
             using (var http = new HttpClient())
-                Assert.Equal(bytes, http.GetByteArrayAsync((string)JObject.Parse(Get("api/Profile/Get/" + MemId))["Photo"]).Result);
+                Assert.Equal(bytes, http.GetByteArrayAsync((string)TestServer.Get("api/Profile/Get/" + MemId)["Photo"]).Result);
             Assert.Null(Phone.TopPopup);
 
             var state = Named<Picker>(page, "ddlState");
@@ -303,7 +284,7 @@ namespace Belvotix.Mobile.Tests
             Until(() => city.ItemsSource is System.Collections.Generic.List<CityModel> c && c[0].CityId == 21, "the cities of Alborz");
             Phone.Invoke(() => city.SelectedIndex = 0);
             Click(page, "btnSaveCity");
-            Popup("اطلاعات با موفقیت ذخیره شد.");
+            PopupSays("اطلاعات با موفقیت ذخیره شد.");
             Page<Home>();
             Assert.Equal(("2", "21"), (Settings.ProvinceId, Settings.CityId));
             Assert.Equal("21", (string)TestServer.Post("api/Login/Set", new { Mobile = long.Parse(mobile), Password = "1234" })["Cityid"]);
@@ -316,19 +297,19 @@ namespace Belvotix.Mobile.Tests
             var page = OpenProfile(mobile);
             Type(page, "tbFamil", " ");
             Click(page, "btnUpdateProfile");
-            Popup("درج اطلاعات صحیح برای نام و نام خانواگی الزامی است!");
+            PopupSays("درج اطلاعات صحیح برای نام و نام خانواگی الزامی است!");
             Type(page, "tbCurrentPw", "1234");
             Click(page, "btnUpdatePassword");
-            Popup("درج اطلاعات صحیح برای کلیه موارد الزامی است!");
+            PopupSays("درج اطلاعات صحیح برای کلیه موارد الزامی است!");
             Click(page, "btnSaveCity");
-            Popup("درج اطلاعات صحیح برای کلیه گزینه های فرم الزامی است!");
+            PopupSays("درج اطلاعات صحیح برای کلیه گزینه های فرم الزامی است!");
 
             var photo = Path.Combine(Path.GetTempPath(), "belvotix-photo-" + Guid.NewGuid() + ".jpg");
             File.WriteAllBytes(photo, new byte[1024 * 1024 + 1]);
             Environment.SetEnvironmentVariable("PICKED_PHOTO", photo);
             Tap(Named<Xamarin.Forms.View>(page, "imgUser"));
-            Popup("حجم تصویر بیش از 1 مگابایت است.");
-            Assert.Equal("رضایی", (string)JObject.Parse(Get("api/Profile/Get/" + MemId))["Lastname"]);
+            PopupSays("حجم تصویر بیش از 1 مگابایت است.");
+            Assert.Equal("رضایی", (string)TestServer.Get("api/Profile/Get/" + MemId)["Lastname"]);
         }
 
         [Fact]

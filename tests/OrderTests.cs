@@ -1,13 +1,11 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Net.Http;
 using AndroidPhone;
 using Belvotix.Mobile.Helpers;
 using Belvotix.Mobile.Models;
 using Belvotix.Mobile.View;
 using Naxam.Controls.Mapbox.Forms;
-using Newtonsoft.Json.Linq;
 using Plugin.Geolocator;
 using Xamarin.Forms;
 using Xunit;
@@ -17,14 +15,6 @@ namespace Belvotix.Mobile.Tests
     /// <summary>Addresses, pick-up and delivery, the bill, paying and the order's confirmation.</summary>
     public class OrderTests : AppTest
     {
-        static long MemId => long.Parse(Settings.MemberId);
-
-        static JToken Get(string route)
-        {
-            using var http = new HttpClient();
-            return JToken.Parse(http.GetStringAsync(TestServer.Address + route).Result);
-        }
-
         /// <summary>Lines put in the member's cart on the server, the count stored as the app stores it.</summary>
         static void Cart(params (int Prod, string Services)[] lines)
         {
@@ -49,14 +39,6 @@ namespace Belvotix.Mobile.Tests
             var picker = Named<Picker>(page, "ddlAddress");
             Until(() => picker.ItemsSource?.Cast<AddressModel>().Any(a => a.LId == id) == true, "the address " + id + " offered");
             Phone.Invoke(() => picker.SelectedIndex = picker.ItemsSource.Cast<AddressModel>().ToList().FindIndex(a => a.LId == id));
-        }
-
-        static void PopupSays(string text)
-        {
-            Popup<MyAlertsForm>();
-            Assert.Contains(text, PopupText());
-            ClosePopup();
-            Until(() => Phone.TopPopup == null, "the popup closed");
         }
 
         /// <summary>The plus beside the address picker, the map's confirm, a new address saved: the page that asked, anew.</summary>
@@ -147,12 +129,12 @@ namespace Belvotix.Mobile.Tests
             Tap(Trash());
             Click(Popup<MyAlertsDeleteAddress>(), "btnCancel");
             Until(() => Phone.TopPopup == null, "no closes the question");
-            Assert.Equal(2, Get("api/AddressList/Get/" + MemId).Count());
+            Assert.Equal(2, TestServer.Get("api/AddressList/Get/" + MemId).Count());
 
             Tap(Trash());
             Click(Popup<MyAlertsDeleteAddress>(), "btnDelete");
             Until(() => Phone.TopPopup == null && Listed(list).SequenceEqual(new[] { work }), "yes deletes the first and the list reloads");
-            Assert.Equal(work, (int)Get("api/AddressList/Get/" + MemId).Single()["LId"]);
+            Assert.Equal(work, (int)TestServer.Get("api/AddressList/Get/" + MemId).Single()["LId"]);
 
             Click(page, "btnAddAddress");
             Page<AddressMap>();
@@ -209,7 +191,7 @@ namespace Belvotix.Mobile.Tests
             Click(page, "btnAddressSave");
             PopupSays("آدرس شما ذخیره شد.");
             var list = Page<AddressList>();
-            var saved = Get("api/AddressList/Get/" + MemId).Single();
+            var saved = TestServer.Get("api/AddressList/Get/" + MemId).Single();
             Assert.Equal(("خانه", 112), ((string)saved["Title"], (int)saved["ZoneId"]));
             Assert.Equal(35.7125, double.Parse((string)saved["Lat"], CultureInfo.InvariantCulture), 4);
             Assert.Equal(51.3975, double.Parse((string)saved["Lng"], CultureInfo.InvariantCulture), 4);
@@ -230,13 +212,13 @@ namespace Belvotix.Mobile.Tests
             // A member with no address adds one from here and comes back to the pick-up.
             src = AddAddressFrom(src, "خانه", "تهران، خیابان انقلاب، پلاک 5");
 
-            int id = (int)Get("api/AddressList/Get/" + MemId).Single()["LId"];
+            int id = (int)TestServer.Get("api/AddressList/Get/" + MemId).Single()["LId"];
             PickAddress(src, id);
             Pick(Named<Picker>(src, "ddlDeliveryDay"), 1);
             Pick(Named<Picker>(src, "ddlDeliveryTime"), 0);
             Click(src, "btnNextLevel");
             Page<DestinationLocation>();
-            var first = Get("api/SourceDelivery/Get")[1];
+            var first = TestServer.Get("api/SourceDelivery/Get")[1];
             Assert.Equal((id, "تهران، خیابان انقلاب، پلاک 5", (string)first["EnDate"], (string)first["sTime"][0]["hTime"]),
                 (Settings.SrcAddId, Settings.SrcAddress, Settings.SrcDate, Settings.SrcTime));
         }
@@ -261,7 +243,7 @@ namespace Belvotix.Mobile.Tests
             // The delivery goes to another address, added from here.
             dst = AddAddressFrom(dst, "محل کار", "تهران، خیابان آزادی، پلاک 9");
 
-            int work = (int)Get("api/AddressList/Get/" + MemId).Last()["LId"];
+            int work = (int)TestServer.Get("api/AddressList/Get/" + MemId).Last()["LId"];
             PickAddress(dst, work);
             Pick(Named<Picker>(dst, "ddlDestinationDay"), 0);
             Pick(Named<Picker>(dst, "ddlDestinationTime"), 1);
@@ -330,8 +312,8 @@ namespace Belvotix.Mobile.Tests
             Assert.Contains("&DstAddId=" + home, uri);
             Assert.Same(pay, Phone.TopPage);
             Assert.Null(Phone.TopPopup);
-            Assert.Equal(("1", home, 1), ((string)Get("api/ReviewOrder/Get/" + MemId)[0]["CartCount"], Settings.SrcAddId, Settings.NumItems));
-            Assert.True((bool)Get("api/OrdersLog/Get/" + MemId + "/1")["IsEnd"] && !Get("api/OrdersLog/Get/" + MemId + "/1")["Logs"].Any());
+            Assert.Equal(("1", home, 1), ((string)TestServer.Get("api/ReviewOrder/Get/" + MemId)[0]["CartCount"], Settings.SrcAddId, Settings.NumItems));
+            Assert.True((bool)TestServer.Get("api/OrdersLog/Get/" + MemId + "/1")["IsEnd"] && !TestServer.Get("api/OrdersLog/Get/" + MemId + "/1")["Logs"].Any());
         }
 
         [Fact]
@@ -344,8 +326,8 @@ namespace Belvotix.Mobile.Tests
             PayBy(PaymentPage(Address("خانه")), 0);
 
             Page<Realized>();
-            Assert.Equal("172,000 تومان", (string)Get("api/Credit/Get/" + MemId)["Credit"]);
-            Assert.Equal("28,000", (string)Get("api/OrdersLog/Get/" + MemId + "/1")["Logs"].Single()["PayAmount"]);
+            Assert.Equal("172,000 تومان", (string)TestServer.Get("api/Credit/Get/" + MemId)["Credit"]);
+            Assert.Equal("28,000", (string)TestServer.Get("api/OrdersLog/Get/" + MemId + "/1")["Logs"].Single()["PayAmount"]);
             Assert.Equal((0, 0, 0), (Settings.SrcAddId, Settings.DstAddId, Settings.NumItems));
         }
 
@@ -361,9 +343,9 @@ namespace Belvotix.Mobile.Tests
 
             PayBy(pay, 3);
             var done = Page<Realized>();
-            var order = Get("api/OrdersLog/Get/" + MemId + "/1")["Logs"].Single();
+            var order = TestServer.Get("api/OrdersLog/Get/" + MemId + "/1")["Logs"].Single();
             Assert.Equal("98,775", (string)order["PayAmount"]);
-            Assert.Equal(0, (int)Get("api/ReviewOrder/Get/" + MemId)[0]["CartCount"]);
+            Assert.Equal(0, (int)TestServer.Get("api/ReviewOrder/Get/" + MemId)[0]["CartCount"]);
             Assert.Equal((0, "", "", 0, "", 0, 0), (Settings.SrcAddId, Settings.SrcDate, Settings.SrcTime, Settings.DstAddId, Settings.DstTime, Settings.Did, Settings.NumItems));
 
             var web = Named<WebView>(done, "webPage");
