@@ -246,10 +246,10 @@ namespace Belvotix.Mobile.Tests
             int work = (int)TestServer.Get("api/AddressList/Get/" + MemId).Last()["LId"];
             PickAddress(dst, work);
             Pick(Named<Picker>(dst, "ddlDestinationDay"), 0);
-            Pick(Named<Picker>(dst, "ddlDestinationTime"), 1);
+            Pick(Named<Picker>(dst, "ddlDestinationTime"), 0);
             Click(dst, "btnNextLevel");
             Page<ReviewOrder>();
-            Assert.Equal((work, "تهران، خیابان آزادی، پلاک 9", firstDay.EnDate, firstDay.dTime[1].hTime),
+            Assert.Equal((work, "تهران، خیابان آزادی، پلاک 9", firstDay.EnDate, firstDay.dTime[0].hTime),
                 (Settings.DstAddId, Settings.DstAddress, Settings.DstDate, Settings.DstTime));
         }
 

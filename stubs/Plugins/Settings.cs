@@ -34,27 +34,28 @@ namespace Plugin.Settings
                 ? path
                 : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Belvotix.Mobile", "settings.json");
 
-        Dictionary<string, string> Load()
+        static Dictionary<string, string> Load(string path)
         {
-            return File.Exists(FilePath)
-                ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(FilePath)) ?? new Dictionary<string, string>()
+            return File.Exists(path)
+                ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) ?? new Dictionary<string, string>()
                 : new Dictionary<string, string>();
         }
 
         T Get<T>(string key, T defaultValue, Func<string, T> parse)
         {
             lock (gate)
-                return Load().TryGetValue(key, out var text) && text != null ? parse(text) : defaultValue;
+                return Load(FilePath).TryGetValue(key, out var text) && text != null ? parse(text) : defaultValue;
         }
 
         bool Set(string key, string text)
         {
             lock (gate)
             {
-                var values = Load();
+                var path = FilePath;
+                var values = Load(path);
                 values[key] = text;
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
-                File.WriteAllText(FilePath, JsonConvert.SerializeObject(values));
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+                File.WriteAllText(path, JsonConvert.SerializeObject(values));
                 return true;
             }
         }
