@@ -159,7 +159,7 @@ namespace Belvotix.Mobile.Tests
         protected static void Tap(Xamarin.Forms.View view) =>
             Phone.Invoke(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view));
 
-        /// <summary>Closes the popup on top (its button), waiting for one first.</summary>
+        /// <summary>Closes the popup on top, as its button does.</summary>
         protected static void ClosePopup() => Phone.Invoke(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync());
 
         protected static bool Visible(Element page, string name) => Phone.Invoke(() => page.FindByName<VisualElement>(name).IsVisible);
