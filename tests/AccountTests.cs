@@ -52,15 +52,6 @@ namespace Belvotix.Mobile.Tests
             Click(page, "btnActive");
         }
 
-        static Page LogIn(string mobile, string password)
-        {
-            var login = (Page)Phone.TopPage;
-            Type(login, "tbMobile", mobile);
-            Type(login, "tbPassword", password);
-            Click(login, "btnLogin");
-            return login;
-        }
-
         /// <summary>Records every TranslationX the entry takes (the shake).</summary>
         static List<double> Moves(Entry entry)
         {

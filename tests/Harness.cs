@@ -159,6 +159,16 @@ namespace Belvotix.Mobile.Tests
         protected static void Tap(Xamarin.Forms.View view) =>
             Phone.Invoke(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view));
 
+        /// <summary>Fills the Login page on top and taps its button.</summary>
+        protected static Page LogIn(string mobile, string password)
+        {
+            var login = (Page)Phone.TopPage;
+            Type(login, "tbMobile", mobile);
+            Type(login, "tbPassword", password);
+            Click(login, "btnLogin");
+            return login;
+        }
+
         /// <summary>Closes the popup on top, as its button does.</summary>
         protected static void ClosePopup() => Phone.Invoke(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync());
 

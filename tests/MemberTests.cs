@@ -8,6 +8,7 @@ using Belvotix.Mobile.Helpers;
 using Belvotix.Mobile.Models;
 using Belvotix.Mobile.Services;
 using Belvotix.Mobile.View;
+using Belvotix.Mobile.View.Account;
 using Plugin.Messaging;
 using Xamarin.Forms;
 using Xunit;
@@ -288,6 +289,26 @@ namespace Belvotix.Mobile.Tests
             Page<Home>();
             Assert.Equal(("2", "21"), (Settings.ProvinceId, Settings.CityId));
             Assert.Equal("21", (string)TestServer.Post("api/Login/Set", new { Mobile = long.Parse(mobile), Password = "1234" })["Cityid"]);
+
+            // Reopened, Profile shows the photo from its address, fetched through the phone's image cache; after
+            // logging out and in again, and after a restart with that login, the side menu shows it.
+            var address = (string)TestServer.Get("api/Profile/Get/" + MemId)["Photo"];
+            string Shown(Page shown) => Phone.Invoke(() => ((UriImageSource)Named<Image>(shown, "imgUser").Source).Uri.ToString());
+            page = OpenProfile(mobile);
+            Assert.Equal(address, Shown(page));
+            using (var fetched = new MemoryStream())
+            {
+                Phone.Invoke(() => ((UriImageSource)Named<Image>(page, "imgUser").Source).GetStreamAsync()).Result.CopyTo(fetched);
+                Assert.Equal(bytes, fetched.ToArray());
+            }
+            Menu("خروج از نمونه");
+            Page<Login>();
+            LogIn(mobile, "1234");
+            Page<Home>();
+            Assert.Equal(address, Shown((Page)Phone.ModalStack.Last()));
+            Launch<Home>();
+            Assert.Equal(address, Shown(Phone.App.MainPage));
+            Assert.Null(Phone.TopPopup);
         }
 
         [Fact]
