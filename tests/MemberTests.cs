@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using AndroidPhone;
 using Belvotix.Mobile.Helpers;
 using Belvotix.Mobile.Models;
@@ -274,8 +273,7 @@ namespace Belvotix.Mobile.Tests
             Environment.SetEnvironmentVariable("PICKED_PHOTO", photo);
             Tap(Named<Xamarin.Forms.View>(page, "imgUser"));
             Until(() => (string)TestServer.Get("api/Profile/Get/" + MemId)["Photo"] != "", "the photo uploaded");
-            using (var http = new HttpClient())
-                Assert.Equal(bytes, http.GetByteArrayAsync((string)TestServer.Get("api/Profile/Get/" + MemId)["Photo"]).Result);
+            var address = (string)TestServer.Get("api/Profile/Get/" + MemId)["Photo"];
             Assert.Null(Phone.TopPopup);
 
             var state = Named<Picker>(page, "ddlState");
@@ -290,24 +288,23 @@ namespace Belvotix.Mobile.Tests
             Assert.Equal(("2", "21"), (Settings.ProvinceId, Settings.CityId));
             Assert.Equal("21", (string)TestServer.Post("api/Login/Set", new { Mobile = long.Parse(mobile), Password = "1234" })["Cityid"]);
 
-            // Reopened, Profile shows the photo from its address, fetched through the phone's image cache; after
-            // logging out and in again, and after a restart with that login, the side menu shows it.
-            var address = (string)TestServer.Get("api/Profile/Get/" + MemId)["Photo"];
-            string Shown(Page shown) => Phone.Invoke(() => ((UriImageSource)Named<Image>(shown, "imgUser").Source).Uri.ToString());
+            // Reopened, Profile shows the uploaded photo from its address, fetched through the phone's image cache;
+            // after logging out and in again, and after a restart with that login, the side menu shows it.
+            UriImageSource Shown(Page shown) => Phone.Invoke(() => (UriImageSource)Named<Image>(shown, "imgUser").Source);
             page = OpenProfile(mobile);
-            Assert.Equal(address, Shown(page));
+            Assert.Equal(address, Shown(page).Uri.ToString());
             using (var fetched = new MemoryStream())
             {
-                Phone.Invoke(() => ((UriImageSource)Named<Image>(page, "imgUser").Source).GetStreamAsync()).Result.CopyTo(fetched);
+                Phone.Invoke(() => Shown(page).GetStreamAsync()).Result.CopyTo(fetched);
                 Assert.Equal(bytes, fetched.ToArray());
             }
             Menu("خروج از نمونه");
             Page<Login>();
             LogIn(mobile, "1234");
             Page<Home>();
-            Assert.Equal(address, Shown((Page)Phone.ModalStack.Last()));
+            Assert.Equal(address, Shown((Page)Phone.ModalStack.Last()).Uri.ToString());
             Launch<Home>();
-            Assert.Equal(address, Shown(Phone.App.MainPage));
+            Assert.Equal(address, Shown(Phone.App.MainPage).Uri.ToString());
             Assert.Null(Phone.TopPopup);
         }
 
