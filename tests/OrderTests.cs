@@ -158,6 +158,20 @@ namespace Belvotix.Mobile.Tests
         }
 
         [Fact]
+        public void Map_outlives_a_failed_position_request()
+        {
+            TestServer.SignUp();
+            Click(AddressesPage(), "btnAddAddress");
+            var page = Page<AddressMap>();
+            CrossGeolocator.Current.Failure = new TimeoutException("no fix");
+            try { Phone.Invoke(() => page.GetPosition()); }
+            finally { CrossGeolocator.Current.Failure = null; }
+            Phone.Invoke(() => { }); // what the request left on the main thread runs first
+            Assert.Empty(Phone.Errors);
+            Assert.Same(page, Phone.TopPage);
+        }
+
+        [Fact]
         public void New_address_from_the_map_is_saved_with_the_map_centre_and_missing_fields_are_refused()
         {
             TestServer.SignUp();

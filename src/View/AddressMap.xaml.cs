@@ -206,14 +206,15 @@ namespace Belvotix.Mobile.View
 						if (locator.IsGeolocationAvailable && locator.IsGeolocationEnabled)
 						{
 							_posi = await locator.GetPositionAsync(TimeSpan.FromSeconds(20), null, true);
+							if (_posi != null)
+								_position = new Position(_posi.Latitude, _posi.Longitude);
 						}
 					}
 				}
 			}
-			catch (Exception ex)
+			catch
 			{
-				// Unable to get location
-				throw ex;
+				// Unable to get location; _position keeps its last fix
 			}
 		}
 

@@ -1,5 +1,6 @@
 // Stand-in for the Xam.Plugin.Geolocator plug-in, which NuGet does not serve here. The phone's
-// location is a device: a position a caller sets (a point in Tehran until then).
+// location is a device: a position a caller sets (a point in Tehran until then), or the failure a
+// caller sets (no fix, location refused), which each request then throws.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -31,11 +32,12 @@ namespace Plugin.Geolocator
         public bool IsGeolocationEnabled { get; set; } = true;
         public double DesiredAccuracy { get; set; }
         public Position Position { get; set; } = new Position { Latitude = 35.7219, Longitude = 51.3347 };
+        public Exception Failure { get; set; }
 
         public Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false) =>
-            Task.FromResult(Position);
+            Failure != null ? Task.FromException<Position>(Failure) : Task.FromResult(Position);
 
-        public Task<Position> GetLastKnownLocationAsync() => Task.FromResult(Position);
+        public Task<Position> GetLastKnownLocationAsync() => Failure != null ? Task.FromException<Position>(Failure) : Task.FromResult(Position);
     }
 
     public static class CrossGeolocator
