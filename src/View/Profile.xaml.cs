@@ -275,7 +275,7 @@ namespace Belvotix.Mobile.View
                     {
                         Settings.ProvinceId = provId.ProvinceId.ToString();
                         Settings.CityId = cityId.CityId.ToString();
-                        MyAlertsForm md = new MyAlertsForm("پیام:", "اطلاعات با موفقیت ذخیره شد.", "ادامه ...", "error");
+                        MyAlertsForm md = new MyAlertsForm("پیام:", "اطلاعات با موفقیت ذخیره شد.", "ادامه ...", "done");
                         await PopupNavigation.Instance.PushAsync(md, true);
                         // After a successful save the app opens MainPage modally on top of this
                         // page.
@@ -363,7 +363,7 @@ namespace Belvotix.Mobile.View
             // below are not trimmed.
             if (tbCurrentPw.Text.Trim().Length != 0 && tbNewPw1.Text.Trim().Length != 0 && tbNewPw2.Text.Trim().Length != 0)
             {
-                // When the two new passwords differ, nothing happens and no message is shown.
+                // When the two new passwords differ, nothing is sent and the else says so.
                 if (tbNewPw1.Text == tbNewPw2.Text)
                 {
                     try
@@ -407,6 +407,11 @@ namespace Belvotix.Mobile.View
                         this.IsBusy = false;
                         this.Content.IsEnabled = true;
                     }
+                }
+                else
+                {
+                    MyAlertsForm md = new MyAlertsForm("خطا:", "رمز ورود جدید و تکرار آن یکسان نیستند!", "سعی دوباره", "error");
+                    await PopupNavigation.Instance.PushAsync(md, true);
                 }
             }
             else

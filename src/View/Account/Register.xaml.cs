@@ -59,7 +59,7 @@ namespace Belvotix.Mobile.View.Account
                 && tbPassword.Text.Trim().Length != 0)
             {
                 // If all fields are filled but too short (for example a 10-digit mobile or a
-                // 3-digit password), neither branch runs and the tap does nothing.
+                // 3-digit password), the else below says so.
                 if (tbName.Text.Trim().Length > 2 && tbFamil.Text.Trim().Length > 2
                     && tbMobile.Text.Trim().Length == 11 && tbPassword.Text.Trim().Length > 3)
                 {
@@ -131,6 +131,11 @@ namespace Belvotix.Mobile.View.Account
                         this.IsBusy = false;
                         this.Content.IsEnabled = true;
                     }
+                }
+                else
+                {
+                    MyAlertsForm myAlertsForm = new MyAlertsForm("خطا:", "درج اطلاعات صحیح برای کلیه گزینه های فرم الزامی است!", "سعی دوباره", "error");
+                    await PopupNavigation.Instance.PushAsync(myAlertsForm);
                 }
             }
             else
