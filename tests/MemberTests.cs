@@ -243,6 +243,18 @@ namespace Belvotix.Mobile.Tests
         }
 
         [Fact]
+        public void Profile_saved_with_an_empty_birth_date_keeps_it_empty()
+        {
+            var mobile = TestServer.SignUp();
+            var page = OpenProfile(mobile);
+            Type(page, "tbName", "مریم");
+            Click(page, "btnUpdateProfile");
+            PopupSays("اطلاعات کاربری شما بروز رسانی شد.");
+            var saved = TestServer.Get("api/Profile/Get/" + MemId);
+            Assert.Equal(("مریم", ""), ((string)saved["Firstname"], (string)saved["BirthDate"]));
+        }
+
+        [Fact]
         public void Password_change_shows_the_server_messages_and_the_new_one_logs_in()
         {
             var mobile = TestServer.SignUp();

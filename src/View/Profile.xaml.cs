@@ -318,7 +318,7 @@ namespace Belvotix.Mobile.View
                         Firstname = tbName.Text.Trim(),
                         Lastname = tbFamil.Text.Trim(),
                         Email = tbEmail.Text.Trim(),
-                        BirthDate = pubClass.convert2miladi(tbBirthDate.Text.Trim()).ToShortDateString().Replace("/", "-")
+                        BirthDate = tbBirthDate.Text.Trim().Length == 0 ? "" : pubClass.convert2miladi(tbBirthDate.Text.Trim()).ToShortDateString().Replace("/", "-")
                     };
 
                     this.Content.IsEnabled = false;
