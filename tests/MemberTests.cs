@@ -76,7 +76,7 @@ namespace Belvotix.Mobile.Tests
         {
             TestServer.SignUp();
             var page = Launch<Credit>("credit");
-            foreach (var amount in new[] { "", "0" })
+            foreach (var amount in new[] { "", "0", "-" })
             {
                 Type(page, "tbAmount", amount);
                 Click(page, "btnCredit");

@@ -29,9 +29,11 @@ namespace Belvotix.Mobile.Class
             if (!String.IsNullOrWhiteSpace(args.NewTextValue))
             {
                 string ttl = args.NewTextValue;
+                // Text that is not a number (a lone minus sign, a letter) is left alone too.
+                if (!decimal.TryParse(pubClass.Fa2En(ttl), out decimal amount)) return;
                 // The digits go through Fa2En, are parsed, grouped with N0 (12345 becomes 12,345),
                 // then go back through En2Fa.
-                string result= string.Format("{0:N0}", decimal.Parse(pubClass.Fa2En(ttl)));
+                string result= string.Format("{0:N0}", amount);
                 ((Entry)sender).Text = pubClass.En2Fa(result);
             }
         }
