@@ -192,19 +192,19 @@ public class pubClass
         if (d.ToString().Trim() == "12") { ms = "اسفند"; }
 
         string ws = "";
-        if (Miladi.ToLongDateString().Substring(0, 3) == "Sat") { ws = "شنبه"; }
-        if (Miladi.ToLongDateString().Substring(0, 3) == "Sun") { ws = "يکشنبه"; }
-        if (Miladi.ToLongDateString().Substring(0, 3) == "Mon") { ws = "دوشنبه"; }
-        if (Miladi.ToLongDateString().Substring(0, 3) == "Tue") { ws = "سه شنبه"; }
-        if (Miladi.ToLongDateString().Substring(0, 3) == "Wed") { ws = "چهارشنبه"; }
-        if (Miladi.ToLongDateString().Substring(0, 3) == "Thu") { ws = "پنجشنبه"; }
-        if (Miladi.ToLongDateString().Substring(0, 3) == "Fri") { ws = "جمعه"; }
+        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Sat") { ws = "شنبه"; }
+        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Sun") { ws = "يکشنبه"; }
+        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Mon") { ws = "دوشنبه"; }
+        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Tue") { ws = "سه شنبه"; }
+        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Wed") { ws = "چهارشنبه"; }
+        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Thu") { ws = "پنجشنبه"; }
+        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Fri") { ws = "جمعه"; }
         if (kind == "l") retdat = ws + " " + smm.ToString() + " " + ms + " " + gl.ToString();
 
         if (kind == "lt") retdat = ws + " " + smm.ToString() + " " + ms + " " + gl.ToString() + " - " + Miladi.ToString("HH:mm:ss");
         string sSmm, sD;
-        sSmm = "";
-        sD = "";
+        sSmm = smm.ToString("00");
+        sD = d.ToString("00");
         if (kind == "s")
         {
             if (smm.ToString().Length == 1) { sSmm = "0" + smm.ToString(); } else { sSmm = smm.ToString(); }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 namespace Belvotix.Mobile.Tests
@@ -15,6 +16,15 @@ namespace Belvotix.Mobile.Tests
             // Arabic forms of ye and kaf become the Persian ones.
             Assert.Equal("کی", pubClass.Fa2En("كي"));
             Assert.Equal("", pubClass.Fa2En(""));
+        }
+
+        [Fact]
+        public void Persian_month_and_day_come_padded_or_plain_whatever_the_kind()
+        {
+            // 2026/12/13 is 1405/09/22.
+            var date = new DateTime(2026, 12, 13);
+            Assert.Equal(new[] { "09", "22", "9", "22", "1405/09/22" },
+                new[] { "mm", "dd", "m", "d", "" }.Select(e => pubClass.CvtDate(date, e == "" ? "s" : "l", e)));
         }
 
         [Fact]
