@@ -317,6 +317,24 @@ namespace Belvotix.Mobile.Tests
         }
 
         [Fact]
+        public void A_cash_payment_the_server_fails_shows_the_error_not_the_last_reply()
+        {
+            TestServer.SignUp();
+            Cart((101, "1,3"));
+            var pay = PaymentPage(Address("خانه"));
+            PayBy(pay, 0); // the new member's wallet is empty
+            PopupSays("اعتبار شما کافی نیست.");
+            Environment.SetEnvironmentVariable("BASE_API_ADDRESS", TestServer.Address + "down/"); // the server answers 404
+            try
+            {
+                PayBy(pay, 3);
+                PopupSays("خطا در فرآیند انجام درخواست");
+            }
+            finally { Environment.SetEnvironmentVariable("BASE_API_ADDRESS", TestServer.Address); }
+            Assert.Same(pay, Phone.TopPage);
+        }
+
+        [Fact]
         public void Pay_by_wallet_credit_makes_the_order_and_debits_the_wallet()
         {
             // Seed member 3 (200,000 in the wallet) is this test's alone.

@@ -13,7 +13,7 @@ namespace Belvotix.Mobile.Services
     /// <summary>
     /// Each method sends one request to a path under GetUrl.BaseApiAddress and turns the JSON reply
     /// into a list. GET methods use GetStringAsync, which throws HttpRequestException on a
-    /// non-success status. POST methods check the status and return res instead of throwing.
+    /// non-success status. POST methods check the status and return null instead of throwing.
     /// </summary>
     public class RendatiaServices
     {
@@ -61,8 +61,8 @@ namespace Belvotix.Mobile.Services
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             HttpResponseMessage response = await httpClient.PostAsync(GetUrl.BaseApiAddress + "api/AddToCart/Set", httpContent);
             var results = "";
-            // On a non-success status nothing is parsed and res is left as is. The caller then
-            // gets whatever an earlier call on this instance stored, or null on the first call.
+            // On a non-success status nothing is parsed, res is left as is and the caller gets
+            // null, not what an earlier call on this instance stored.
             if (response.IsSuccessStatusCode)
             {
                 results = await response.Content.ReadAsStringAsync();
@@ -73,7 +73,7 @@ namespace Belvotix.Mobile.Services
                 // contain them.
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<ViewCartModel>> GetViewCartAsync(string memId)
@@ -107,7 +107,7 @@ namespace Belvotix.Mobile.Services
                 // quotes, and the result is wrapped as a one-element list.
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<AddressModel>> GetAddressAsync(string memId)
@@ -149,15 +149,14 @@ namespace Belvotix.Mobile.Services
         public async Task<List<SubmitDiscountModel>> GetSubmitDiscountAsync(string code, string memId)
         {
             HttpClient httpClient = new HttpClient();
-            // The discount code goes into the path as typed, so spaces or slashes in it alter the
-            // URL.
-            var _data = await httpClient.GetStringAsync(GetUrl.BaseApiAddress + "api/SubmitDiscount/Get/" + code + "/" + memId);
+            // The discount code is escaped, so spaces or slashes in it stay in its path segment.
+            var _data = await httpClient.GetStringAsync(GetUrl.BaseApiAddress + "api/SubmitDiscount/Get/" + System.Uri.EscapeDataString(code) + "/" + memId);
             return JsonConvert.DeserializeObject<List<SubmitDiscountModel>>(_data);
         }
 
         /// <summary>
-        /// Posts the cash payment. The reply is unwrapped like the other Set calls, and res keeps
-        /// its earlier value on failure.
+        /// Posts the cash payment. The reply is unwrapped like the other Set calls, and a failure
+        /// returns null.
         /// </summary>
         public async Task<List<ResultsModel>> PostPayCachAsync(PayCachModel payCash)
         {
@@ -171,7 +170,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         /// <summary>
@@ -189,7 +188,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<ResultsModel>> PostSaveFavAddressAsync(FavAddressModel FavAddress)
@@ -204,7 +203,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<ResultsModel>> PostDeleteFavAddressAsync(FavAddressModel FavAddress)
@@ -219,7 +218,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<OrdersLogModel>> GetOrdersLogAsync(string memId, string startPage)
@@ -273,7 +272,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<ProfileModel>> GetProfileAsync(string memId)
@@ -301,7 +300,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<ResultsModel>> PostUpdatePasswordAsync(PasswordModel pw)
@@ -318,7 +317,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<CreditModel>> GetCreditAsync(string memId)
@@ -343,7 +342,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<MessageModel>> GetMessageAsync(string orderId)
@@ -367,7 +366,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
     }

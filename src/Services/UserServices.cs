@@ -17,8 +17,8 @@ namespace Belvotix.Mobile.Services
     class UserServices
     {
         /// <summary>
-        /// Holds the last successful post result for this instance. A failed post returns this
-        /// earlier value, or null if no post has succeeded yet.
+        /// Holds the last successful post result for this instance. A failed post returns null,
+        /// not this earlier value.
         /// </summary>
         public List<ResultsModel> res;
 
@@ -42,8 +42,8 @@ namespace Belvotix.Mobile.Services
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             HttpResponseMessage response = await httpClient.PostAsync(GetUrl.BaseApiAddress + "api/MemberRegister/Set", httpContent);
             var results = "";
-            // Any status outside 200-299 skips parsing without an exception, and the previous res
-            // is returned.
+            // Any status outside 200-299 skips parsing without an exception, and null is
+            // returned.
             if (response.IsSuccessStatusCode)
             {
                 results = await response.Content.ReadAsStringAsync();
@@ -52,7 +52,7 @@ namespace Belvotix.Mobile.Services
                 // list.
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<ResultsModel>> PostUserActiveAsync(UserModel user)
@@ -69,7 +69,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<ResultsModel>> PostSendUltraCodeAsync(UserModel user)
@@ -85,7 +85,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<ResultsModel>> PostUserCityAsync(SetCityModel city)
@@ -101,7 +101,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<ResultsModel>> PostLoginUserAsync(UserModel user)
@@ -118,7 +118,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<ResultsModel>> PostForgotUserAsync(UserModel user)
@@ -135,7 +135,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<ResultsModel>> PostResetUserAsync(UserModel user)
@@ -150,7 +150,7 @@ namespace Belvotix.Mobile.Services
                 results = await response.Content.ReadAsStringAsync();
                 res = JsonConvert.DeserializeObject<List<ResultsModel>>("[" + results.Replace("\"", "").Replace("\\", "\"") + "]");
             }
-            return res;
+            return response.IsSuccessStatusCode ? res : null;
         }
 
         public async Task<List<ProvinceModel>> GetProvinceListAsync()
