@@ -46,17 +46,17 @@ namespace Belvotix.Mobile
                     Detail.Navigation.PushAsync(new Credit());
                 }
 
-                // Matches "payment-" anywhere in the lowercased value, while the Replace calls
-                // below are case-sensitive, so "PAYMENT-12" would reach Realized unchanged.
+                // Matches "payment-" anywhere in the lowercased value; the Replace calls below
+                // strip it in any case from the trimmed value, so "PAYMENT-12" reaches Realized as "12".
                 if (intentvar.Trim().ToLower().Contains("payment-"))
                 {
                     Detail = new NavigationPage(new Home());
                     // "payment-0" only lands on Home; any other suffix, e.g. "payment-12", opens
                     // Realized with "12".
-                    if (intentvar.Trim().Replace("payment-", "") != "0")
+                    if (System.Text.RegularExpressions.Regex.Replace(intentvar.Trim(), "payment-", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase) != "0")
                     {
                         IsPresented = false;
-                        Detail.Navigation.PushAsync(new Realized(intentvar.Replace("payment-", "")));
+                        Detail.Navigation.PushAsync(new Realized(System.Text.RegularExpressions.Regex.Replace(intentvar.Trim(), "payment-", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase)));
                     }
                 }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using AndroidPhone;
@@ -65,6 +66,32 @@ namespace Belvotix.Mobile.Tests
             var item = Cart()["Items"].Single();
             Assert.Equal("3", (string)item["ProdSerId"]);
             Assert.Equal("6,000", (string)item["Price"]);
+        }
+
+        [Fact]
+        public void Services_that_block_nothing_stay_switched_on_and_a_failed_add_keeps_the_price_total()
+        {
+            TestServer.SignUp();
+            var page = OpenProduct("کیف و کفش", "کفش");
+            Until(() => Services(page).Count == 2, "the shoes' services are listed");
+            Toggle(page, "واکس", true);
+            Toggle(page, "شستشو", true);
+            Toggle(page, "واکس", false);
+            Assert.True(Switch(page, "شستشو").IsToggled);
+            Assert.Equal("۳۵,۰۰۰", Amount(page));
+
+            Environment.SetEnvironmentVariable("BASE_API_ADDRESS", "http://127.0.0.1:1/"); // the server out of reach
+            try
+            {
+                Click(page, "btnAddToCard");
+                PopupSays(pubClass.GetPublicError.PublicError);
+            }
+            finally { Environment.SetEnvironmentVariable("BASE_API_ADDRESS", TestServer.Address); }
+            Assert.Equal(0, Settings.PriceItems);
+            Click(page, "btnAddToCard");
+            Page<Home>();
+            Assert.Equal(35000, Settings.PriceItems);
+            Assert.Equal("14", (string)Cart()["Items"].Single()["ProdSerId"]);
         }
 
         [Fact]

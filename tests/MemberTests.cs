@@ -76,7 +76,7 @@ namespace Belvotix.Mobile.Tests
         {
             TestServer.SignUp();
             var page = Launch<Credit>("credit");
-            foreach (var amount in new[] { "", "0" })
+            foreach (var amount in new[] { "", "0", "۵۰ هزار", "-5000" })
             {
                 Type(page, "tbAmount", amount);
                 Click(page, "btnCredit");
@@ -123,6 +123,15 @@ namespace Belvotix.Mobile.Tests
             Click(page, "btnOldOrder");
             Until(() => Source(list).Count == 11 && !Visible(page, "btnOldOrder"), "the oldest order appended");
             Assert.Equal(ids.Min() - 1, int.Parse(((OrdersLogs)Source(list)[10]).OrderId.Substring(4)));
+
+            // Back from rating the newest: both pages shown reload, and their rows stay in order.
+            Tap(Phone.Invoke(() => All(Row(list, 0)).OfType<Image>().First(i => i.GestureRecognizers.Count > 0)));
+            var rate = Page<OrderRate>();
+            Tap(Named<Image>(rate, "starBlankFive"));
+            Click(rate, "btnOrderRate");
+            PopupSays("امتیاز شما ثبت شد.");
+            Until(() => Source(list).Count == 11 && Source(list).Cast<OrdersLogs>().Any(o => !o.IsRate), "the pages reloaded");
+            Assert.Equal(ids.Append(ids.Min() - 1), Source(list).Cast<OrdersLogs>().Select(o => int.Parse(o.OrderId.Substring(4))));
 
             var row = Row(list, 0);
             var details = Named<ListView>(row, "lstOrderDetails");

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Web;
 using AndroidPhone;
 using Belvotix.Mobile.Helpers;
 using Belvotix.Mobile.Models;
@@ -312,8 +313,20 @@ namespace Belvotix.Mobile.Tests
             Assert.Contains("&DstAddId=" + home, uri);
             Assert.Same(pay, Phone.TopPage);
             Assert.Null(Phone.TopPopup);
+            Assert.True(Phone.Invoke(() => pay.Content.IsEnabled && !pay.IsBusy), "the page is usable when the member comes back");
             Assert.Equal(("1", home, 1), ((string)TestServer.Get("api/ReviewOrder/Get/" + MemId)[0]["CartCount"], Settings.SrcAddId, Settings.NumItems));
             Assert.True((bool)TestServer.Get("api/OrdersLog/Get/" + MemId + "/1")["IsEnd"] && !TestServer.Get("api/OrdersLog/Get/" + MemId + "/1")["Logs"].Any());
+        }
+
+        [Fact]
+        public void Pay_online_sends_an_address_holding_an_ampersand_whole()
+        {
+            TestServer.SignUp();
+            Cart((101, "1,3"));
+            PayBy(PaymentPage(Address("کوچه 5 & 6")), 1);
+            Until(() => Phone.OpenedUris.Count == 1, "the bank's page opened");
+            var query = HttpUtility.ParseQueryString(Phone.OpenedUris[0].Query);
+            Assert.Equal(("تهران، خیابان آزادی، کوچه 5 & 6", Settings.DstAddress, Settings.DstTime), (query["SrcAddress"], query["DstAddress"], query["DstTime"]));
         }
 
         [Fact]

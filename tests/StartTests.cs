@@ -52,8 +52,7 @@ namespace Belvotix.Mobile.Tests
             Assert.Equal("در حال اتصال به Wi-Fi", Named<Label>(popup, "lblTitle").Text);
             Assert.Contains("TurnOnWiFi", Phone.DeviceActions);
 
-            Click(page, "btnTryConnection");
-            Until(() => Phone.TopPage is NoInternet other && other != page, "still offline: NoInternet again");
+            Click(page, "btnTryConnection"); // still offline: the popup again
             Click(Popup<MyAlertsInternet>(), "btnMobileData");
             Until(() => Phone.TopPopup == null, "the popup closes once the phone turned mobile data on");
             Assert.Contains("TurnOnMobileData", Phone.DeviceActions);

@@ -25,8 +25,8 @@ namespace Belvotix.Mobile.Class
 
         private void OnEntryTextChanged(object sender, TextChangedEventArgs args)
         {
-            // Empty or blank text is left alone and not formatted.
-            if (!String.IsNullOrWhiteSpace(args.NewTextValue))
+            // Empty, blank or non-numeric text is left alone and not formatted.
+            if (!String.IsNullOrWhiteSpace(args.NewTextValue) && decimal.TryParse(pubClass.Fa2En(args.NewTextValue), out _))
             {
                 string ttl = args.NewTextValue;
                 // The digits go through Fa2En, are parsed, grouped with N0 (12345 becomes 12,345),

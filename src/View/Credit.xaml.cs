@@ -95,7 +95,7 @@ namespace Belvotix.Mobile.View
 
         async void btnCredit_Clicked(object sender, System.EventArgs e)
         {
-            if (tbAmount.Text.Trim().Length != 0 && long.Parse(pubClass.Fa2En(tbAmount.Text.Trim().Replace(",", ""))) != 0)
+            if (tbAmount.Text.Trim().Length != 0 && long.TryParse(pubClass.Fa2En(tbAmount.Text.Trim().Replace(",", "")), out long amount) && amount > 0)
             {
                 Device.OpenUri(new Uri("http://payment.shop.example/creditcharge/post-data?MemId=" +
                                        Uri.EscapeDataString(Settings.MemberId ?? string.Empty) + "&Amount=" +

@@ -36,7 +36,11 @@ namespace Belvotix.Mobile.View
                     lvDeliveryDay.ItemsSource = sDay;
                     ddlDeliveryDay.ItemsSource = sDay;
                 }
-                catch { }
+                catch
+                {
+                    MyAlertsForm popup = new MyAlertsForm("خطا:", pubClass.GetPublicError.PublicError, "سعی دوباره", "error");
+                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(popup);
+                }
             }
         }
 

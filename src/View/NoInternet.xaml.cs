@@ -63,9 +63,8 @@ namespace Belvotix.Mobile.View
                 }
                 else
                 {
-                    // Still offline: a fresh copy of this page is pushed modally on top of this
-                    // one.
-                    await Navigation.PushModalAsync(new NoInternet());
+                    // Still offline: the popup is shown again over this page.
+                    await PopupNavigation.Instance.PushAsync(new MyAlertsInternet(), true);
                 }
             }
             catch (Exception ex)

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -45,16 +46,16 @@ namespace Belvotix.Mobile.View
         }
 
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             base.OnAppearing();
 
             // p is the start index of the last page loaded, stepping by 10 from 1, so this reloads
-            // every page already shown, for example 1, 11 and 21 when p is 21. The loads are not
-            // awaited, so they run concurrently and their results may be added out of order.
+            // every page already shown, for example 1, 11 and 21 when p is 21. Each load is
+            // awaited before the next starts, so the rows are added in page order.
             for (int i = 1; i <= p; i += 10)
             {
-                LoadMoreOrdersLogs(i);
+                await LoadMoreOrdersLogs(i);
             }
         }
 
@@ -85,7 +86,7 @@ namespace Belvotix.Mobile.View
         }
 
 
-        public async void LoadMoreOrdersLogs(int startPage)
+        public async Task LoadMoreOrdersLogs(int startPage)
         {
             //prevent user from click again.
             this.Content.IsEnabled = false;
@@ -123,6 +124,14 @@ namespace Belvotix.Mobile.View
                 }
                 catch
                 {
+                    // An older page that was not loaded steps the counter back and shows the
+                    // button again to retry it.
+                    if (startPage == p && p > 1)
+                    {
+                        p -= 10;
+                        btnOldOrder.IsVisible = true;
+                    }
+
                     var popup = new MyAlertsForm("خطا:", pubClass.GetPublicError.PublicError, "سعی دوباره", "error");
                     await PopupNavigation.Instance.PushAsync(popup);
 

@@ -94,7 +94,7 @@ namespace Belvotix.Mobile.View
 
             Settings.Did = 0;
 
-            if (Settings.MemberId.Trim().Length != 0 && tbTakhfifCode.Text.Trim().Length != 0 && tbTakhfifCode.Text != null)
+            if (Settings.MemberId.Trim().Length != 0 && tbTakhfifCode.Text != null && tbTakhfifCode.Text.Trim().Length != 0)
             {
                 try
                 {
@@ -140,10 +140,13 @@ namespace Belvotix.Mobile.View
                         if (ptypes.Id == 1)     //منایش صفحه بانک
                         {
                             // open web browser to show payment page
-                            string AdrMainUrlPayment = "http://payment.shop.example/OnlinePay/GetDataFromApp.aspx?MemId=" + Settings.MemberId + "&SrcAddId=" + Settings.SrcAddId + "&SrcAddress=" + Settings.SrcAddress
-                            + "&SrcDate=" + Settings.SrcDate + "&SrcTime=" + Settings.SrcTime + "&DstAddId=" + Settings.DstAddId + "&DstAddress=" + Settings.DstAddress + "&DstDate=" + Settings.DstDate
-                            + "&DstTime=" + Settings.DstTime + "&DId=" + Settings.Did;
+                            string AdrMainUrlPayment = "http://payment.shop.example/OnlinePay/GetDataFromApp.aspx?MemId=" + Uri.EscapeDataString(Settings.MemberId) + "&SrcAddId=" + Settings.SrcAddId + "&SrcAddress=" + Uri.EscapeDataString(Settings.SrcAddress)
+                            + "&SrcDate=" + Uri.EscapeDataString(Settings.SrcDate) + "&SrcTime=" + Uri.EscapeDataString(Settings.SrcTime) + "&DstAddId=" + Settings.DstAddId + "&DstAddress=" + Uri.EscapeDataString(Settings.DstAddress) + "&DstDate=" + Uri.EscapeDataString(Settings.DstDate)
+                            + "&DstTime=" + Uri.EscapeDataString(Settings.DstTime) + "&DId=" + Settings.Did;
                             Device.OpenUri(new Uri(AdrMainUrlPayment));
+
+                            IsBusy = false;
+                            Content.IsEnabled = true;
                         }
                         else    //بقیه حالت ها
                         {

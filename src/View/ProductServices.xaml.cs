@@ -3,6 +3,7 @@ using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Belvotix.Mobile.Services;
@@ -40,15 +41,14 @@ namespace Belvotix.Mobile.View
         /// The page reloads every time it appears, including on return from the cart page, so the
         /// cart icon count is refreshed each time.
         /// </summary>
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             base.OnAppearing();
             this.Content.IsEnabled = false;
             IsBusy = true;
             mystack.Children.Clear();
-            // This call is async void and is not awaited. IsBusy and IsEnabled are reset before
-            // the download finishes, so the busy state does not cover the network call.
-            LoadProductsServices(prdId);
+            // Awaited, so IsBusy and IsEnabled are reset only once the download has finished.
+            await LoadProductsServices(prdId);
             IsBusy = false;
             this.Content.IsEnabled = true;
             // The cart icon is picked by item count. With three items the image is "b3.png", so an
@@ -67,7 +67,7 @@ namespace Belvotix.Mobile.View
             lblAmount.Text = pubClass.En2Fa("0");
         }
 
-        public async void LoadProductsServices(string pid)
+        public async Task LoadProductsServices(string pid)
         {
             // Nothing is loaded when no member is signed in, which leaves the picker and the
             // service list empty.
@@ -184,10 +184,10 @@ namespace Belvotix.Mobile.View
                                     amount -= int.Parse(pubClass.Fa2En(lblPrice[int.Parse(sid)].Text).Replace(",", "").Replace("تومان","").Trim());
                                     svcIds = svcIds.Replace("," + id + ",", ",");
 
-                                    // If anything is still blocked, every slot is re-enabled or
-                                    // greyed against the new set. If nothing is blocked, all
-                                    // switches are reset to off.
-                                    if (disItems.Replace(",", "").Trim().Replace(",0,", ",").Length > 0)
+                                    // If anything is still blocked or chosen, every slot is
+                                    // re-enabled or greyed against the new set. If nothing is
+                                    // chosen, all switches are reset to off.
+                                    if (disItems.Replace(",", "").Trim().Replace(",0,", ",").Length > 0 || svcIds.Trim() != ",")
                                     {
                                         for (int x = 0; x < cnt; x++)
                                         {
@@ -255,11 +255,9 @@ namespace Belvotix.Mobile.View
                                         }
                                     }
                                 } catch { }
-                                // This runs after both branches. Once no ids are blocked, every
-                                // switch is forced off, so switching off the last blocking service
-                                // also clears the other chosen ones through their own Toggled
-                                // handlers.
-                                if (disItems.Replace(",", "").Trim().Length == 0)
+                                // This runs after both branches. Once no ids are blocked and no
+                                // service is chosen, every switch is reset to off and enabled.
+                                if (disItems.Replace(",", "").Trim().Length == 0 && svcIds.Trim() == ",")
                             {
                                 for (int x = 0; x < cnt; x++)
                                 {
@@ -310,9 +308,6 @@ namespace Belvotix.Mobile.View
             {
                 try
                 {
-                    // The local price total is added before the server confirms. A failure or an
-                    // error status still leaves it added.
-                    Settings.PriceItems = amount + Settings.PriceItems;
                     AddToCardModel rs = new AddToCardModel
                     {
                         Token = pubClass.GetToken.BaseApiToken,
@@ -325,8 +320,9 @@ namespace Belvotix.Mobile.View
                     resReg = await _rendatiaServices.PostAddToCardAsync(rs);
                     IsBusy = false;
                     this.Content.IsEnabled = true;
-                    // Codes 101 and 119 show the server message. Only 118 updates the cart count
-                    // and closes the page, and any other status does nothing.
+                    // Codes 101 and 119 show the server message. Only 118 adds the price to the
+                    // local total, updates the cart count and closes the page, and any other status
+                    // does nothing.
                     if (resReg[0].status == "101" || resReg[0].status == "119")
                     {
                         MyAlertsForm pop = new MyAlertsForm("خطا:", resReg[0].Message, "سعی دوباره", "error");
@@ -334,6 +330,7 @@ namespace Belvotix.Mobile.View
                     }
                     if (resReg[0].status == "118")
                     {
+                        Settings.PriceItems = amount + Settings.PriceItems;
                         Settings.NumItems = resReg[0].CartCount;
                         await Navigation.PopAsync();
                     }

@@ -31,13 +31,12 @@ namespace Belvotix.Mobile.View
             // The cart icon file is picked by item count; for example, 3 items gives "b3.png".
             imgCart.Source = "b" + Settings.NumItems + ".png";
 
-            // LoadReviewOrder is async void and not awaited, so the lines after it run at its
-            // first await. The busy state during the fetch is managed inside LoadReviewOrder
-            // itself.
-            LoadReviewOrder();
-
             IsBusy = false;
             Content.IsEnabled = true;
+
+            // LoadReviewOrder is async void and not awaited; it sets the busy state for the fetch
+            // and clears it when the bill has arrived, so it is started after the lines above.
+            LoadReviewOrder();
         }
 
         public async void LoadReviewOrder()

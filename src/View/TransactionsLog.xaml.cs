@@ -149,6 +149,10 @@ namespace Belvotix.Mobile.View
                 }
                 catch
                 {
+                    // The page was not loaded: the counter steps back and the button shows again
+                    // to retry it.
+                    p = p - 10;
+                    btnOldTransactions.IsVisible = true;
                     MyAlertsForm _MyAlertsForm = new MyAlertsForm("خطا:", pubClass.GetPublicError.PublicError, "سعی دوباره", "error");
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(_MyAlertsForm, true);
                     IsBusy = false;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Belvotix.Mobile.Models;
 using Belvotix.Mobile.Services;
 using Belvotix.Mobile;
@@ -83,7 +84,7 @@ namespace Belvotix.Mobile.View
         }
 
 
-        public async void LoadViewCart()
+        public async Task LoadViewCart()
         {
             Content.IsEnabled = false;
             IsBusy = true;
@@ -230,10 +231,9 @@ namespace Belvotix.Mobile.View
                         Settings.NumItems = resReg[0].CartCount;
                         imgCart.Source = "b" + Settings.NumItems.ToString() + ".png";
 
-                        // LoadViewCart is async void and is not awaited, so the busy flags below
-                        // are cleared at once while the reload is still running; LoadViewCart sets
-                        // and clears them again itself.
-                        LoadViewCart();
+                        // The reload is awaited, so the busy flags below are cleared only once the
+                        // list and the total have been reloaded.
+                        await LoadViewCart();
 
                         IsBusy = false;
                         Content.IsEnabled = true;
