@@ -124,14 +124,6 @@ namespace Belvotix.Mobile.Tests
             Until(() => Source(list).Count == 11 && !Visible(page, "btnOldOrder"), "the oldest order appended");
             Assert.Equal(ids.Min() - 1, int.Parse(((OrdersLogs)Source(list)[10]).OrderId.Substring(4)));
 
-            // Back from rating the newest: both pages shown reload, and their rows stay in order.
-            Tap(Phone.Invoke(() => All(Row(list, 0)).OfType<Image>().First(i => i.GestureRecognizers.Count > 0)));
-            var rate = Page<OrderRate>();
-            Tap(Named<Image>(rate, "starBlankFive"));
-            Click(rate, "btnOrderRate");
-            PopupSays("امتیاز شما ثبت شد.");
-            Until(() => Source(list).Count == 11 && Source(list).Cast<OrdersLogs>().Any(o => !o.IsRate), "the pages reloaded");
-            Assert.Equal(ids.Append(ids.Min() - 1), Source(list).Cast<OrdersLogs>().Select(o => int.Parse(o.OrderId.Substring(4))));
 
             var row = Row(list, 0);
             var details = Named<ListView>(row, "lstOrderDetails");
@@ -139,6 +131,35 @@ namespace Belvotix.Mobile.Tests
             Until(() => Source(details).Count == 1 && details.IsVisible, "the order's items");
             var item = (OrderDetailModel)Source(details)[0];
             Assert.Equal(("کت و شلوار", "1", "خشکشویی"), (item.Title, item.ProdCount, item.SerDetail));
+        }
+
+        [Fact]
+        public void Past_orders_already_shown_reload_in_their_order_when_the_page_returns()
+        {
+            TestServer.SignUp();
+            Orders(25);
+            Launch<Home>();
+            Menu("سفارش های پیشین");
+            var page = Page<OrdersLog>();
+            var list = Named<ListView>(page, "lstOrders");
+            int[] Ids() => Source(list).Cast<OrdersLogs>().Select(o => int.Parse(o.OrderId.Substring(4))).ToArray();
+            foreach (var count in new[] { 10, 20, 25 })
+            {
+                Until(() => Source(list).Count == count && Visible(page, "btnOldOrder") == count < 25, count + " orders");
+                if (count < 25) Click(page, "btnOldOrder");
+            }
+            var ids = Ids();
+            Assert.Equal(ids.OrderByDescending(i => i), ids);
+            for (int rated = 1; rated <= 3; rated++) // each rating returns to the page, which reloads its three pages
+            {
+                Tap(Phone.Invoke(() => All(Row(list, rated - 1)).OfType<Image>().First(i => i.GestureRecognizers.Count > 0)));
+                var rate = Page<OrderRate>();
+                Tap(Named<Image>(rate, "starBlankFive"));
+                Click(rate, "btnOrderRate");
+                PopupSays("امتیاز شما ثبت شد.");
+                Until(() => Source(list).Count == 25 && Source(list).Cast<OrdersLogs>().Count(o => !o.IsRate) == rated, "the pages reloaded");
+                Assert.Equal(ids, Ids());
+            }
         }
 
         static OrderRate OpenRate(out ListView list)
