@@ -124,7 +124,6 @@ namespace Belvotix.Mobile.Tests
             Until(() => Source(list).Count == 11 && !Visible(page, "btnOldOrder"), "the oldest order appended");
             Assert.Equal(ids.Min() - 1, int.Parse(((OrdersLogs)Source(list)[10]).OrderId.Substring(4)));
 
-
             var row = Row(list, 0);
             var details = Named<ListView>(row, "lstOrderDetails");
             Tap(WithText<Label>(row, "جزئیات بیشتر"));
