@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Web;
 using AndroidPhone;
 using Belvotix.Mobile.Helpers;
 using Belvotix.Mobile.Models;
@@ -305,11 +306,11 @@ namespace Belvotix.Mobile.Tests
         }
 
         [Fact]
-        public void Pay_online_opens_the_bank_page_only_and_too_little_credit_shows_the_server_message()
+        public void Pay_online_opens_the_bank_page_only_and_a_refused_or_failed_payment_shows_its_message()
         {
             TestServer.SignUp();
             Cart((101, "1,3"));
-            int home = Address("خانه");
+            int home = Address("کوچه 5 & 6");
             var pay = PaymentPage(home);
 
             Click(pay, "btnNextLevel");
@@ -324,20 +325,15 @@ namespace Belvotix.Mobile.Tests
             var uri = Phone.OpenedUris[0].ToString();
             Assert.StartsWith("http://payment.shop.example/OnlinePay/GetDataFromApp.aspx?MemId=" + MemId + "&SrcAddId=" + home, uri);
             Assert.Contains("&DstAddId=" + home, uri);
+            var query = HttpUtility.ParseQueryString(Phone.OpenedUris[0].Query);
+            Assert.Equal(("تهران، خیابان آزادی، کوچه 5 & 6", Settings.DstAddress, Settings.DstTime), (query["SrcAddress"], query["DstAddress"], query["DstTime"]));
             Assert.Same(pay, Phone.TopPage);
             Assert.Null(Phone.TopPopup);
+            Assert.True(Phone.Invoke(() => pay.Content.IsEnabled && !pay.IsBusy), "the page is usable when the member comes back");
             Assert.Equal(("1", home, 1), ((string)TestServer.Get("api/ReviewOrder/Get/" + MemId)[0]["CartCount"], Settings.SrcAddId, Settings.NumItems));
             Assert.True((bool)TestServer.Get("api/OrdersLog/Get/" + MemId + "/1")["IsEnd"] && !TestServer.Get("api/OrdersLog/Get/" + MemId + "/1")["Logs"].Any());
-        }
 
-        [Fact]
-        public void A_cash_payment_the_server_fails_shows_the_error_not_the_last_reply()
-        {
-            TestServer.SignUp();
-            Cart((101, "1,3"));
-            var pay = PaymentPage(Address("خانه"));
-            PayBy(pay, 0); // the new member's wallet is empty
-            PopupSays("اعتبار شما کافی نیست.");
+            // A cash payment the server fails shows the error, not the credit reply before it.
             Environment.SetEnvironmentVariable("BASE_API_ADDRESS", TestServer.Address + "down/"); // the server answers 404
             try
             {
