@@ -37,6 +37,12 @@ namespace Belvotix.Mobile.Tests
             var page = Page<ProductServices>();
             Assert.Equal("پیراهن", Named<Label>(page, "lblProductTitle").Text);
             Until(() => Services(page).Count == 4, "the tapped product's services load");
+
+            Tap(Named<Image>(page, "imgCart")); // to the cart and back: the page reloads, with no error
+            Page<ViewCart>();
+            Phone.Invoke(() => page.Navigation.PopAsync()); // the navigation bar's back arrow
+            Until(() => Phone.TopPage == page && Services(page).Count == 4 && Phone.Invoke(() => !page.IsBusy), "the product's services again");
+            Assert.Null(Phone.TopPopup);
         }
 
         [Fact]

@@ -356,7 +356,9 @@ namespace Belvotix.Mobile.View
         }
         private void ddlProducts_SelectedIndexChanged(object sender, EventArgs e)
         {
-            LoadServices(ddlProducts.SelectedIndex);
+            // A new ItemsSource (the reload when the page appears again) clears the selection first.
+            if (ddlProducts.SelectedIndex != -1)
+                LoadServices(ddlProducts.SelectedIndex);
         }
     }
 }
