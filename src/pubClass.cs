@@ -90,141 +90,141 @@ public class pubClass
             da += ":" + dat.Second.ToString();
         return da;
     }
-    public static bool MiladiIsLeap(int tt)
+    public static bool MiladiIsLeap(int year)
     {
 
-        if ((tt % 100 == 0 && tt % 400 == 0) ||
-            (tt % 100 != 0 && tt % 4 == 0))
+        if ((year % 100 == 0 && year % 400 == 0) ||
+            (year % 100 != 0 && year % 4 == 0))
             return true;
         return false;
     }
     public static string CvtDate(DateTime Miladi, string kind, string element)
     {
-        string retdat = "";
+        string result = "";
         int r;
-        int d;
-        int smm;
-        int gl, gh, glb, shb;
-        int[] arrg = { 0, 31, 59, 90, 120, 151, 181, 212, 243, 273, 304, 334 };
-        int[] arrb = { 0, 31, 60, 91, 121, 152, 182, 213, 244, 274, 305, 335 };
-        int gg = Miladi.Month;
-        int gm = Miladi.Day;
-        int gshl = Miladi.Year;
-        shb = 79;
-        if (MiladiIsLeap(gshl))
+        int persianMonth;
+        int persianDay;
+        int persianYear, dayOfYear, deyDaysBeforeJanuary, daysBeforeNowruz;
+        int[] daysBeforeMonth = { 0, 31, 59, 90, 120, 151, 181, 212, 243, 273, 304, 334 };
+        int[] daysBeforeMonthLeap = { 0, 31, 60, 91, 121, 152, 182, 213, 244, 274, 305, 335 };
+        int miladiMonth = Miladi.Month;
+        int miladiDay = Miladi.Day;
+        int miladiYear = Miladi.Year;
+        daysBeforeNowruz = 79;
+        if (MiladiIsLeap(miladiYear))
         {
-            gh = arrb[gg - 1] + gm;
+            dayOfYear = daysBeforeMonthLeap[miladiMonth - 1] + miladiDay;
         }
         else
         {
-            gh = arrg[gg - 1] + gm;
+            dayOfYear = daysBeforeMonth[miladiMonth - 1] + miladiDay;
         }
 
-        if (MiladiIsLeap(gshl - 1))
-            glb = 11;
+        if (MiladiIsLeap(miladiYear - 1))
+            deyDaysBeforeJanuary = 11;
         else
-            glb = 10;
-        if (gh > shb)
+            deyDaysBeforeJanuary = 10;
+        if (dayOfYear > daysBeforeNowruz)
         {
-            gh -= shb;
-            if (gh <= 186)
+            dayOfYear -= daysBeforeNowruz;
+            if (dayOfYear <= 186)
             {
-                r = gh % 31;
+                r = dayOfYear % 31;
                 if (r == 0)
                 {
-                    d = gh / 31;
-                    smm = 31;
+                    persianMonth = dayOfYear / 31;
+                    persianDay = 31;
                 }
                 else
                 {
-                    d = gh / 31 + 1;
-                    smm = gh % 31;
+                    persianMonth = dayOfYear / 31 + 1;
+                    persianDay = dayOfYear % 31;
                 }
-                gl = gshl - 621;
+                persianYear = miladiYear - 621;
             }
             else
             {
-                gh -= 186;
-                r = gh % 30;
+                dayOfYear -= 186;
+                r = dayOfYear % 30;
                 if (r == 0)
                 {
-                    d = (gh) / 30 + 6;
-                    smm = 30;
+                    persianMonth = (dayOfYear) / 30 + 6;
+                    persianDay = 30;
                 }
                 else
                 {
-                    d = (gh) / 30 + 7;
-                    smm = gh % 30;
+                    persianMonth = (dayOfYear) / 30 + 7;
+                    persianDay = dayOfYear % 30;
                 }
-                gl = gshl - 621;
+                persianYear = miladiYear - 621;
             }
 
         }
         else
         {
-            gh += glb;
-            r = gh % 30;
+            dayOfYear += deyDaysBeforeJanuary;
+            r = dayOfYear % 30;
             if (r == 0)
             {
-                d = (gh) / 30 + 9;
-                smm = 30;
+                persianMonth = (dayOfYear) / 30 + 9;
+                persianDay = 30;
             }
             else
             {
-                d = (gh) / 30 + 10;
-                smm = gh % 30;
+                persianMonth = (dayOfYear) / 30 + 10;
+                persianDay = dayOfYear % 30;
             }
-            gl = gshl - 622;
+            persianYear = miladiYear - 622;
         }
 
-        string ms = "";
-        if (d.ToString().Trim() == "1") { ms = "فروردين"; }
-        if (d.ToString().Trim() == "2") { ms = "ارديبهشت"; }
-        if (d.ToString().Trim() == "3") { ms = "خرداد"; }
-        if (d.ToString().Trim() == "4") { ms = "تير"; }
-        if (d.ToString().Trim() == "5") { ms = "مرداد"; }
-        if (d.ToString().Trim() == "6") { ms = "شهريور"; }
-        if (d.ToString().Trim() == "7") { ms = "مهر"; }
-        if (d.ToString().Trim() == "8") { ms = "آبان"; }
-        if (d.ToString().Trim() == "9") { ms = "آذر"; }
-        if (d.ToString().Trim() == "10") { ms = "دي"; }
-        if (d.ToString().Trim() == "11") { ms = "بهمن"; }
-        if (d.ToString().Trim() == "12") { ms = "اسفند"; }
+        string monthName = "";
+        if (persianMonth.ToString().Trim() == "1") { monthName = "فروردين"; }
+        if (persianMonth.ToString().Trim() == "2") { monthName = "ارديبهشت"; }
+        if (persianMonth.ToString().Trim() == "3") { monthName = "خرداد"; }
+        if (persianMonth.ToString().Trim() == "4") { monthName = "تير"; }
+        if (persianMonth.ToString().Trim() == "5") { monthName = "مرداد"; }
+        if (persianMonth.ToString().Trim() == "6") { monthName = "شهريور"; }
+        if (persianMonth.ToString().Trim() == "7") { monthName = "مهر"; }
+        if (persianMonth.ToString().Trim() == "8") { monthName = "آبان"; }
+        if (persianMonth.ToString().Trim() == "9") { monthName = "آذر"; }
+        if (persianMonth.ToString().Trim() == "10") { monthName = "دي"; }
+        if (persianMonth.ToString().Trim() == "11") { monthName = "بهمن"; }
+        if (persianMonth.ToString().Trim() == "12") { monthName = "اسفند"; }
 
-        string ws = "";
-        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Sat") { ws = "شنبه"; }
-        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Sun") { ws = "يکشنبه"; }
-        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Mon") { ws = "دوشنبه"; }
-        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Tue") { ws = "سه شنبه"; }
-        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Wed") { ws = "چهارشنبه"; }
-        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Thu") { ws = "پنجشنبه"; }
-        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Fri") { ws = "جمعه"; }
-        if (kind == "l") retdat = ws + " " + smm.ToString() + " " + ms + " " + gl.ToString();
+        string weekdayName = "";
+        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Sat") { weekdayName = "شنبه"; }
+        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Sun") { weekdayName = "يکشنبه"; }
+        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Mon") { weekdayName = "دوشنبه"; }
+        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Tue") { weekdayName = "سه شنبه"; }
+        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Wed") { weekdayName = "چهارشنبه"; }
+        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Thu") { weekdayName = "پنجشنبه"; }
+        if (Miladi.DayOfWeek.ToString().Substring(0, 3) == "Fri") { weekdayName = "جمعه"; }
+        if (kind == "l") result = weekdayName + " " + persianDay.ToString() + " " + monthName + " " + persianYear.ToString();
 
-        if (kind == "lt") retdat = ws + " " + smm.ToString() + " " + ms + " " + gl.ToString() + " - " + Miladi.ToString("HH:mm:ss");
-        string sSmm, sD;
-        sSmm = smm.ToString("00");
-        sD = d.ToString("00");
+        if (kind == "lt") result = weekdayName + " " + persianDay.ToString() + " " + monthName + " " + persianYear.ToString() + " - " + Miladi.ToString("HH:mm:ss");
+        string dayText, monthText;
+        dayText = persianDay.ToString("00");
+        monthText = persianMonth.ToString("00");
         if (kind == "s")
         {
-            if (smm.ToString().Length == 1) { sSmm = "0" + smm.ToString(); } else { sSmm = smm.ToString(); }
-            if (d.ToString().Length == 1) { sD = "0" + d.ToString(); } else { sD = d.ToString(); }
-            retdat = gl.ToString() + "/" + sD + "/" + sSmm;
+            if (persianDay.ToString().Length == 1) { dayText = "0" + persianDay.ToString(); } else { dayText = persianDay.ToString(); }
+            if (persianMonth.ToString().Length == 1) { monthText = "0" + persianMonth.ToString(); } else { monthText = persianMonth.ToString(); }
+            result = persianYear.ToString() + "/" + monthText + "/" + dayText;
         }
         if (kind == "st")
         {
-            if (smm.ToString().Length == 1) { sSmm = "0" + smm.ToString(); } else { sSmm = smm.ToString(); }
-            if (d.ToString().Length == 1) { sD = "0" + d.ToString(); } else { sD = d.ToString(); }
-            retdat = gl.ToString() + "/" + sD + "/" + sSmm + " - " + Miladi.ToString("HH:mm:ss");
+            if (persianDay.ToString().Length == 1) { dayText = "0" + persianDay.ToString(); } else { dayText = persianDay.ToString(); }
+            if (persianMonth.ToString().Length == 1) { monthText = "0" + persianMonth.ToString(); } else { monthText = persianMonth.ToString(); }
+            result = persianYear.ToString() + "/" + monthText + "/" + dayText + " - " + Miladi.ToString("HH:mm:ss");
         }
 
-        if (element.Trim().ToLower() == "yyyy") retdat = gl.ToString();
-        if (element.Trim().ToLower() == "mm") retdat = sD;
-        if (element.Trim().ToLower() == "dd") retdat = sSmm;
-        if (element.Trim().ToLower() == "yy") retdat = gl.ToString().Substring(2, 2);
-        if (element.Trim().ToLower() == "m") retdat = Convert.ToInt16(sD).ToString();
-        if (element.Trim().ToLower() == "d") retdat = Convert.ToInt16(sSmm).ToString();
-        return retdat;
+        if (element.Trim().ToLower() == "yyyy") result = persianYear.ToString();
+        if (element.Trim().ToLower() == "mm") result = monthText;
+        if (element.Trim().ToLower() == "dd") result = dayText;
+        if (element.Trim().ToLower() == "yy") result = persianYear.ToString().Substring(2, 2);
+        if (element.Trim().ToLower() == "m") result = Convert.ToInt16(monthText).ToString();
+        if (element.Trim().ToLower() == "d") result = Convert.ToInt16(dayText).ToString();
+        return result;
     }
     #endregion
     #region<En-Fa>
