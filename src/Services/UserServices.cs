@@ -27,12 +27,10 @@ namespace Belvotix.Mobile.Services
             HttpClient httpClient = new HttpClient();
             // unCode is put into the path unescaped. Characters such as "/" or "?" in it would
             // change the request.
-            var _uri = await httpClient.GetStringAsync(GetUrl.BaseApiAddress + "api/User/Exist/" + unCode);
-            // GetStringAsync already returns a string, so ToString returns it unchanged. Removing
-            // every quote turns a JSON string reply such as "true" into true, but it also drops
-            // any quote inside the value.
-            var _data = _uri.ToString().Replace("\"", "");
-            return _data;
+            var _data = await httpClient.GetStringAsync(GetUrl.BaseApiAddress + "api/User/Exist/" + unCode);
+            // Removing every quote turns a JSON string reply such as "true" into true, but it also
+            // drops any quote inside the value.
+            return _data.Replace("\"", "");
         }
 
         public async Task<List<ResultsModel>> PostUserAsync(UserModel user)
