@@ -167,7 +167,7 @@ namespace Belvotix.Mobile.View.Account
         /// </summary>
         private async void ShowingTimer()
         {
-            string strHour;
+            string strMinute;
             string strSecond;
             int _end = 0;
 
@@ -179,15 +179,15 @@ namespace Belvotix.Mobile.View.Account
                 {
                     if (_second < 10)
                     {
-                        strSecond = Convert.ToString("0" + _second);
+                        strSecond = "0" + _second;
                     }
                     else
                     {
                         strSecond = Convert.ToString(_second);
                     }
 
-                    strHour = Convert.ToString("0" + _minute);
-                    lblTime.Text = strHour + " : " + strSecond;
+                    strMinute = "0" + _minute;
+                    lblTime.Text = strMinute + " : " + strSecond;
                     try
                     {
                         await Task.Delay(1000);
