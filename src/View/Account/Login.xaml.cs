@@ -104,15 +104,15 @@ namespace Belvotix.Mobile.View.Account
                     // list throws here and lands in the catch with the generic error.
                     if (resReg[0].status == "101" || resReg[0].status == "108")
                     {
-                        MyAlertsForm popE1 = new MyAlertsForm("خطا:", resReg[0].Message, "سعی دوباره", "error");
-                        await PopupNavigation.Instance.PushAsync(popE1, true);
+                        MyAlertsForm popE = new MyAlertsForm("خطا:", resReg[0].Message, "سعی دوباره", "error");
+                        await PopupNavigation.Instance.PushAsync(popE, true);
                     }
 
                     if (resReg[0].status == "107")
                     {
                         //اطلاعات کاربری یافت نشد
-                        MyAlertsForm popE1 = new MyAlertsForm("خطا:", resReg[0].Message, "ثبت نام", "error");
-                        await PopupNavigation.Instance.PushAsync(popE1, true);
+                        MyAlertsForm popE = new MyAlertsForm("خطا:", resReg[0].Message, "ثبت نام", "error");
+                        await PopupNavigation.Instance.PushAsync(popE, true);
                         // The register page is pushed straight after the popup is shown, without
                         // waiting for the user to close it.
                         await Navigation.PushModalAsync(new Register());
@@ -121,8 +121,8 @@ namespace Belvotix.Mobile.View.Account
                     if (resReg[0].status == "110")
                     {
                         //به دلیل عدم تائید موبایل اطلاعات کاربر ارائه نشد
-                        MyAlertsForm popE1 = new MyAlertsForm("خطا:", resReg[0].Message, "فعال سازی", "error");
-                        await PopupNavigation.Instance.PushAsync(popE1, true);
+                        MyAlertsForm popE = new MyAlertsForm("خطا:", resReg[0].Message, "فعال سازی", "error");
+                        await PopupNavigation.Instance.PushAsync(popE, true);
                         // The activation page gets the mobile number with dashes removed and an
                         // empty second argument.
                         await Navigation.PushModalAsync(new Active(tbMobile.Text.Trim().Replace("-", ""), ""));
