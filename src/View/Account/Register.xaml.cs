@@ -100,8 +100,8 @@ namespace Belvotix.Mobile.View.Account
                         // navigates to the home page if already logged in, or to login.
                         if (resReg[0].status == "102")//موبایل تکراری
                         {
-                            MyAlertsForm myAlertsForm2 = new MyAlertsForm("توجه:", resReg[0].Message, "ورود", "error");
-                            await PopupNavigation.Instance.PushAsync(myAlertsForm2);
+                            MyAlertsForm myAlertsForm = new MyAlertsForm("توجه:", resReg[0].Message, "ورود", "error");
+                            await PopupNavigation.Instance.PushAsync(myAlertsForm);
 
                             if (Helpers.Settings.Logination)
                                 await Navigation.PushModalAsync(new MainPage(""));
