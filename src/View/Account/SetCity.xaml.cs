@@ -91,15 +91,15 @@ namespace Belvotix.Mobile.View.Account
             {
                 try
                 {
-                    ProvinceModel provId = ddlState.SelectedItem as ProvinceModel;
-                    CityModel cityId = ddlCity.SelectedItem as CityModel;
+                    ProvinceModel province = ddlState.SelectedItem as ProvinceModel;
+                    CityModel city = ddlCity.SelectedItem as CityModel;
                     SetCityModel item = new SetCityModel();
                     item.Token = GetToken.BaseApiToken;
                     // Int64.Parse throws on an empty or non-numeric member id, and the catch below
                     // then shows the general error popup.
                     item.MemId = Int64.Parse(Settings.MemberId);
-                    item.ProvinceId = provId.ProvinceId;
-                    item.CityId = cityId.CityId;
+                    item.ProvinceId = province.ProvinceId;
+                    item.CityId = city.CityId;
 
                     //Show Loader
                     this.Content.IsEnabled = false;
@@ -128,8 +128,8 @@ namespace Belvotix.Mobile.View.Account
                     {
                         // The device copy is written only after the server accepts the choice, so
                         // local settings never point to a city the server rejected.
-                        Settings.ProvinceId = provId.ProvinceId.ToString();
-                        Settings.CityId = cityId.CityId.ToString();
+                        Settings.ProvinceId = province.ProvinceId.ToString();
+                        Settings.CityId = city.CityId.ToString();
                         // The main page is pushed modally, which leaves this page underneath it on
                         // the stack.
                         await Navigation.PushModalAsync(new MainPage(""));
