@@ -77,15 +77,15 @@ namespace Belvotix.Mobile.View
         void SetToolbarItems()
         {
             this.ToolbarItems.Clear();
-            ToolbarItem imageItem = new ToolbarItem() { Icon = pubClass.GetNameApp.BaseAppIcon, Priority = 1 };
-            this.ToolbarItems.Add(imageItem);
+            ToolbarItem logo = new ToolbarItem() { Icon = pubClass.GetNameApp.BaseAppIcon, Priority = 1 };
+            this.ToolbarItems.Add(logo);
 
             this.ToolbarItems.Add(new ToolbarItem(Settings.NumItems.ToString(), "b" + Settings.NumItems.ToString() + ".png", async () =>
             {
                 await Navigation.PushAsync(new ViewCart());
             }, ToolbarItemOrder.Default, 0));
-            ToolbarItem nullItem = new ToolbarItem() { Icon = "space64.png", Priority = 0 };
-            this.ToolbarItems.Add(nullItem);
+            ToolbarItem spaceView = new ToolbarItem() { Icon = "space64.png", Priority = 0 };
+            this.ToolbarItems.Add(spaceView);
         }
 
         async void btnDelete_Clicked(object sender, EventArgs e)

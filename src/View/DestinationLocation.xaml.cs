@@ -47,14 +47,14 @@ namespace Belvotix.Mobile.View
         private void SetToolbarItems()
         {
             this.ToolbarItems.Clear();
-            var Icon1 = new ToolbarItem { Icon = pubClass.GetNameApp.BaseAppIcon, Priority = 1 };
-            this.ToolbarItems.Add(Icon1);
+            var logo = new ToolbarItem { Icon = pubClass.GetNameApp.BaseAppIcon, Priority = 1 };
+            this.ToolbarItems.Add(logo);
             this.ToolbarItems.Add(new ToolbarItem(Settings.NumItems.ToString(), "b" + Settings.NumItems.ToString() + ".png", async () =>
             {
                 await this.Navigation.PushAsync(new ViewCart());
             }, ToolbarItemOrder.Default, 0));
-            var Icon3 = new ToolbarItem { Icon = "space64.png", Priority = 0 };
-            this.ToolbarItems.Add(Icon3);
+            var spaceView = new ToolbarItem { Icon = "space64.png", Priority = 0 };
+            this.ToolbarItems.Add(spaceView);
         }
 
         /// <summary>

@@ -43,22 +43,22 @@ namespace Belvotix.Mobile.View
         void SetToolbarItems()
         {
             ToolbarItems.Clear();
-            var xx = new ToolbarItem
+            var logo = new ToolbarItem
             {
                 Icon = pubClass.GetNameApp.BaseAppIcon,
                 Priority = 1
             };
-            ToolbarItems.Add(xx);
+            ToolbarItems.Add(logo);
             ToolbarItems.Add(new ToolbarItem(Helpers.Settings.NumItems.ToString(), "b" + Helpers.Settings.NumItems.ToString() + ".png", async () =>
             {
                 await Navigation.PushAsync(new ViewCart());
             }, ToolbarItemOrder.Default, 0));
-            var qq = new ToolbarItem
+            var spaceView = new ToolbarItem
             {
                 Icon = "space64.png",
                 Priority = 0
             };
-            ToolbarItems.Add(qq);
+            ToolbarItems.Add(spaceView);
         }
         #region Back Messages
         /// <summary>
