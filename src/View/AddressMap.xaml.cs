@@ -54,9 +54,7 @@ namespace Belvotix.Mobile.View
 		//---------------------------
 		private void SetPointerOnMap(double lat, double lon)
 		{
-			ObservableCollection<Annotation> _Annotations_2 = new ObservableCollection<Annotation>();
-
-			_Annotations_2 = new ObservableCollection<Annotation> {
+			ObservableCollection<Annotation> annotations = new ObservableCollection<Annotation> {
 				new PointAnnotation {
 					Coordinate = new Position(lat, lon),
 					Icon = "pin1"
@@ -66,7 +64,7 @@ namespace Belvotix.Mobile.View
 			Map.GetImageForAnnotationFunc = GetImageForAnnotationFunc;
 
 			// The whole collection is replaced, so only one pin is ever shown.
-			Map.Annotations = _Annotations_2;
+			Map.Annotations = annotations;
 
 			// The map fills this action through the binding, so the call does nothing while it is
 			// still null.
@@ -117,8 +115,8 @@ namespace Belvotix.Mobile.View
 						}
 						catch (Exception ex)
 						{
-							MyAlertsForm _A = new MyAlertsForm("Position Map:", ex.ToString(), "سعی دوباره", "error");
-							await PopupNavigation.Instance.PushAsync(_A, true);
+							MyAlertsForm popup = new MyAlertsForm("Position Map:", ex.ToString(), "سعی دوباره", "error");
+							await PopupNavigation.Instance.PushAsync(popup, true);
 
 							//-------
 							IsBusy = false;
@@ -183,7 +181,7 @@ namespace Belvotix.Mobile.View
 
 		public async void GetPosition()
 		{
-			Plugin.Geolocator.Abstractions.Position _posi = null;
+			Plugin.Geolocator.Abstractions.Position location = null;
 
 			try
 			{
@@ -194,10 +192,10 @@ namespace Belvotix.Mobile.View
 				{
 					// The cached fix is tried first, before a slower fresh fix with a 20 second
 					// timeout.
-					_posi = await locator.GetLastKnownLocationAsync();
-					if (_posi != null)
+					location = await locator.GetLastKnownLocationAsync();
+					if (location != null)
 					{
-						_position = new Position(_posi.Latitude, _posi.Longitude);
+						_position = new Position(location.Latitude, location.Longitude);
 
 						return;
 					}
@@ -205,9 +203,9 @@ namespace Belvotix.Mobile.View
 					{
 						if (locator.IsGeolocationAvailable && locator.IsGeolocationEnabled)
 						{
-							_posi = await locator.GetPositionAsync(TimeSpan.FromSeconds(20), null, true);
-							if (_posi != null)
-								_position = new Position(_posi.Latitude, _posi.Longitude);
+							location = await locator.GetPositionAsync(TimeSpan.FromSeconds(20), null, true);
+							if (location != null)
+								_position = new Position(location.Latitude, location.Longitude);
 						}
 					}
 				}
@@ -230,11 +228,11 @@ namespace Belvotix.Mobile.View
 			if (currentTap == null)
 				return;
 
-			Position _p = null;
-			Point _ps;
+			Position tapPosition = null;
+			Point tapPoint;
 
-			_p = currentTap.Item1;
-			_ps = currentTap.Item2;
+			tapPosition = currentTap.Item1;
+			tapPoint = currentTap.Item2;
 
 			// Stored so the my-location button returns to the last tapped point.
 			myLat = currentTap.Item1.Lat;
@@ -242,18 +240,16 @@ namespace Belvotix.Mobile.View
 
 			PointAnnotation _pointAnnotation = new PointAnnotation();
 
-			ObservableCollection<Annotation> _Annotations2 = new ObservableCollection<Annotation>();
-
-			_Annotations2 = new ObservableCollection<Annotation> {
+			ObservableCollection<Annotation> annotations = new ObservableCollection<Annotation> {
 				new PointAnnotation {
-					Coordinate = _p,
+					Coordinate = tapPosition,
 					Icon = "pin1"
 				}
 			};
 
 			Map.GetImageForAnnotationFunc = GetImageForAnnotationFunc;
 
-			Map.Annotations = _Annotations2;
+			Map.Annotations = annotations;
 		}
 		//---------------
 		public Func<string, Tuple<string, string>> GetImageForAnnotationFunc => GetImageForAnnotation;
