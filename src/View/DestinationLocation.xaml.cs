@@ -111,10 +111,9 @@ namespace Belvotix.Mobile.View
         private void ddlDestinationDay_SelectedIndexChanged(object sender, EventArgs e)
         {
             ddlDestinationTime.IsVisible = true;
-            int iii = ddlDestinationDay.SelectedIndex;
             // Assumes the selected index is within dDay; an index of -1, as when the picker's
             // selection is cleared, would throw here.
-            ddlDestinationTime.ItemsSource = dDay[iii].dTime;
+            ddlDestinationTime.ItemsSource = dDay[ddlDestinationDay.SelectedIndex].dTime;
         }
 
         private async void btnAddAddress_Clicked(object sender, EventArgs e)
