@@ -123,7 +123,7 @@ namespace Belvotix.Mobile.View
         private void ddlDeliveryDay_SelectedIndexChanged(object sender, EventArgs e)
         {
             ddlDeliveryTime.IsVisible = true;
-            string sss = (ddlDeliveryDay.SelectedItem as SourceDeliveryModel).EnDate.ToString();
+            string selectedDate = (ddlDeliveryDay.SelectedItem as SourceDeliveryModel).EnDate.ToString();
             // Time slots are read from sDay by index, so this relies on the picker's ItemsSource
             // still being sDay; the picker event also fires with index -1 if the selection is
             // cleared, which would throw here and on the cast above.
