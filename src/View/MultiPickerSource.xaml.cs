@@ -50,9 +50,9 @@ namespace Belvotix.Mobile.View
             // list.
             var itemIndex = (lvDeliveryDay.ItemsSource as List<SourceDeliveryModel>).IndexOf(e.SelectedItem as SourceDeliveryModel);
 
-            var itemc = lvDeliveryDay.SelectedItem as SourceDeliveryModel;
+            var selectedDay = lvDeliveryDay.SelectedItem as SourceDeliveryModel;
 
-            itemc.EnDate.ToString();
+            selectedDay.EnDate.ToString();
 
             // Each day carries its own time slots, so picking a day replaces the time list with
             // that day's slots.
