@@ -30,7 +30,7 @@ namespace Belvotix.Mobile.View
         {
             try
             {
-                FavAddressModel _User = new FavAddressModel()
+                FavAddressModel address = new FavAddressModel()
                 {
                     Token = pubClass.GetToken.BaseApiToken,
                     LocId = int.Parse(lblAddressId.Text.Trim()),
@@ -39,7 +39,7 @@ namespace Belvotix.Mobile.View
                 // the first is pending.
                 Content.IsEnabled = false;
                 IsBusy = true;
-                resReg = await _rendatiaServices.PostDeleteFavAddressAsync(_User);
+                resReg = await _rendatiaServices.PostDeleteFavAddressAsync(address);
                 IsBusy = false;
                 Content.IsEnabled = true;
                 // Only the first result is read; an empty list throws and lands in the catch.
