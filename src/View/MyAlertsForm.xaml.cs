@@ -13,7 +13,7 @@ namespace Belvotix.Mobile.View
 		/// Type matching is exact and case-sensitive: "Error" or "SUCCESS" matches no branch and
 		/// keeps the XAML colours. A null type throws at the Trim call.
 		/// </summary>
-		public MyAlertsForm(string title, string message, string captionKey, string type)
+		public MyAlertsForm(string title, string message, string caption, string type)
         {
             // Must run first; the named controls are null until the XAML is loaded.
             InitializeComponent();
@@ -21,7 +21,7 @@ namespace Belvotix.Mobile.View
             lblTitle.Text = title;
             lblMessage.Text = message;
             // lblTitle and btnAction start with IsVisible False in XAML.
-            btnAction.Text = captionKey;
+            btnAction.Text = caption;
 
             if (type == "error")
             {
