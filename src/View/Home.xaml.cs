@@ -104,7 +104,7 @@ namespace Belvotix.Mobile.View
             //logo
             var logo = new ToolbarItem
             {
-                Icon = (FileImageSource)pubClass.GetNameApp.BaseAppIcon,
+                Icon = pubClass.GetNameApp.BaseAppIcon,
                 Priority = 1
             };
             ToolbarItems.Add(logo);
@@ -214,7 +214,7 @@ namespace Belvotix.Mobile.View
                         // Copied into locals so each Clicked lambda captures this button's own id
                         // and index. Capturing the loop variable i would give every button the
                         // final value of i.
-                        int numlbl = i;
+                        int index = i;
                         btn[i] = new Button()
                         {
                             Text = Category[i].Title.ToString(),
@@ -226,7 +226,7 @@ namespace Belvotix.Mobile.View
                             BackgroundColor = Color.White
 
                         };
-                        btn[i].Clicked += (sender, EventArgs) => { btnEvent_click(sender, EventArgs, cat_id, numlbl); };
+                        btn[i].Clicked += (sender, EventArgs) => { btnEvent_click(sender, EventArgs, cat_id, index); };
                         // On the first load, the category marked active is highlighted and
                         // loaded; the button at index active (0) only when none is marked.
                         if (lvl == 0)
@@ -305,9 +305,9 @@ namespace Belvotix.Mobile.View
                 Products = await _rendatiaServices.GetProductsAsync(catId);
                 flvProducts.FlowItemsSource = Products;
                 // Scrolls the grid back to the first item after switching category. If Products is
-                // empty, hh is null and is passed to ScrollTo as it is.
-                var hh = flvProducts.ItemsSource.Cast<object>().FirstOrDefault();
-                flvProducts.ScrollTo(hh, ScrollToPosition.Start, false);
+                // empty, firstItem is null and is passed to ScrollTo as it is.
+                var firstItem = flvProducts.ItemsSource.Cast<object>().FirstOrDefault();
+                flvProducts.ScrollTo(firstItem, ScrollToPosition.Start, false);
             }
             catch
             {
@@ -324,8 +324,8 @@ namespace Belvotix.Mobile.View
 
         private async void flvProducts_FlowItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var items = e.Item as ProductModel;
-            await Navigation.PushAsync(new ProductServices(items.ProdId.ToString(), items.Title.Trim()));
+            var product = e.Item as ProductModel;
+            await Navigation.PushAsync(new ProductServices(product.ProdId.ToString(), product.Title.Trim()));
 
         }
 
