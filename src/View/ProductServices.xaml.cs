@@ -100,7 +100,7 @@ namespace Belvotix.Mobile.View
         /// resets the total, the chosen ids and the blocked ids to match the fresh switches, which
         /// all start off.
         /// </summary>
-        private async void LoadServices(int pid)
+        private async void LoadServices(int variantIndex)
         {
             try {
                 mystack.Children.Clear();
@@ -108,7 +108,7 @@ namespace Belvotix.Mobile.View
                 svcIds = ",";
                 disItems = "";
                 lblAmount.Text = pubClass.En2Fa("0");
-                if (PrdServices[pid].Services.Count > 0)
+                if (PrdServices[variantIndex].Services.Count > 0)
                 {
                         // This gives a fixed room of 25 slots. The loop reads Services[c] up to 24
                         // and lets the per-item catch absorb the out-of-range error when there are
@@ -126,11 +126,11 @@ namespace Belvotix.Mobile.View
                         for (int c = 0; c < cnt; c++)
                     {      
                         try {
-                            string id = PrdServices[pid].Services[c].Id.ToString();
-                            string by = PrdServices[pid].Services[c].Title.ToString();
-                            string dg = PrdServices[pid].Services[c].Price.ToString();
-                            string dis = PrdServices[pid].Services[c].DisabledServices.ToString();
-                            string sid = PrdServices[pid].Services[c].SId.ToString();
+                            string id = PrdServices[variantIndex].Services[c].Id.ToString();
+                            string title = PrdServices[variantIndex].Services[c].Title.ToString();
+                            string price = PrdServices[variantIndex].Services[c].Price.ToString();
+                            string dis = PrdServices[variantIndex].Services[c].DisabledServices.ToString();
+                            string sid = PrdServices[variantIndex].Services[c].SId.ToString();
                             StackLayout myStack = new StackLayout();
                             myStack.Orientation = StackOrientation.Horizontal;
                             myStack.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -140,13 +140,13 @@ namespace Belvotix.Mobile.View
                             // rows then refer to the same controls.
                             strDisItems[int.Parse(sid)] = dis;
                             lblTitle[int.Parse(sid)] = new Label();
-                            lblTitle[int.Parse(sid)].Text = by;
+                            lblTitle[int.Parse(sid)].Text = title;
                             lblTitle[int.Parse(sid)].HorizontalOptions = LayoutOptions.FillAndExpand;
                             lblTitle[int.Parse(sid)].HorizontalTextAlignment = TextAlignment.Start;
                             lblTitle[int.Parse(sid)].TextColor = Color.Black;
 
                             lblPrice[int.Parse(sid)] = new Label();
-                            lblPrice[int.Parse(sid)].Text = pubClass.En2Fa(dg) + " تومان";
+                            lblPrice[int.Parse(sid)].Text = pubClass.En2Fa(price) + " تومان";
                             lblPrice[int.Parse(sid)].VerticalOptions = LayoutOptions.EndAndExpand;
                             lblPrice[int.Parse(sid)].TextColor = Color.Black;
 
