@@ -61,26 +61,26 @@ namespace Belvotix.Mobile.View
         void SetToolbarItems()
         {
             ToolbarItems.Clear();
-            var toolBaritem = new ToolbarItem
+            var logo = new ToolbarItem
             {
-                Icon = (FileImageSource)pubClass.GetNameApp.BaseAppIcon,
+                Icon = pubClass.GetNameApp.BaseAppIcon,
                 Priority = 1
             };
-            ToolbarItems.Add(toolBaritem);
+            ToolbarItems.Add(logo);
 
-            var toolBaritem1 = new ToolbarItem
+            var cart = new ToolbarItem
             {
                 Icon = "b" + Settings.NumItems.ToString() + ".png",
                 Priority = 0
             };
-            ToolbarItems.Add(toolBaritem1);
+            ToolbarItems.Add(cart);
 
-            var toolBaritem2 = new ToolbarItem
+            var spaceView = new ToolbarItem
             {
                 Icon = "space64.png",
                 Priority = 0
             };
-            ToolbarItems.Add(toolBaritem2);
+            ToolbarItems.Add(spaceView);
         }
 
 
