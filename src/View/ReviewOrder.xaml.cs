@@ -76,20 +76,20 @@ namespace Belvotix.Mobile.View
         {
             ToolbarItems.Clear();
 
-            var item6 = new ToolbarItem
+            var logo = new ToolbarItem
             {
                 Icon = pubClass.GetNameApp.BaseAppIcon,
                 Priority = 1
             };
-            ToolbarItems.Add(item6);
+            ToolbarItems.Add(logo);
 
             ToolbarItems.Add(new ToolbarItem(Settings.NumItems.ToString(), "b" + Settings.NumItems + ".png", async () =>
             {
                 await Navigation.PushAsync(new ViewCart());
             }, ToolbarItemOrder.Primary));
 
-            var item2 = new ToolbarItem { Icon = "space64.png", Priority = 0 };
-            ToolbarItems.Add(item2);
+            var spaceView = new ToolbarItem { Icon = "space64.png", Priority = 0 };
+            ToolbarItems.Add(spaceView);
         }
 
         async void btnNextLevel_Clicked(object sender, System.EventArgs e)
