@@ -42,12 +42,12 @@ namespace Belvotix.Mobile.View
         {
             ToolbarItems.Clear();
 
-            var tbi = new ToolbarItem
+            var logo = new ToolbarItem
             {
-                Icon = (FileImageSource)pubClass.GetNameApp.BaseAppIcon,
+                Icon = pubClass.GetNameApp.BaseAppIcon,
                 Priority = 1
             };
-            ToolbarItems.Add(tbi);
+            ToolbarItems.Add(logo);
             
             ToolbarItems.Add(new ToolbarItem(Settings.NumItems.ToString(), "b" + Settings.NumItems.ToString() + ".png", async () =>
             {
@@ -56,12 +56,12 @@ namespace Belvotix.Mobile.View
             }, ToolbarItemOrder.Default, 0)
             );
 
-            var sp = new ToolbarItem
+            var spaceView = new ToolbarItem
             {
                 Icon = "space64.png",
                 Priority = 0
             };
-            ToolbarItems.Add(sp);
+            ToolbarItems.Add(spaceView);
 
 
         }
