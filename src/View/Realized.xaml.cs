@@ -44,21 +44,21 @@ namespace Belvotix.Mobile.View
         private void SetToolbarItems()
         {
             ToolbarItems.Clear();
-            var tbi1 = new ToolbarItem
+            var logo = new ToolbarItem
             {
-                Icon = (FileImageSource)pubClass.GetNameApp.BaseAppIcon,
+                Icon = pubClass.GetNameApp.BaseAppIcon,
                 Priority = 1
             };
-            ToolbarItems.Add(tbi1);
+            ToolbarItems.Add(logo);
 
             ToolbarItems.Add(new ToolbarItem(Settings.NumItems.ToString(),  "b" + Settings.NumItems + ".png", async () => { await Navigation.PushAsync(new ViewCart()); }));
 
-            var tbi2 = new ToolbarItem
+            var spaceView = new ToolbarItem
             {
-                Icon = (FileImageSource)"space64.png",
+                Icon = "space64.png",
                 Priority = 0
             };
-            ToolbarItems.Add(tbi2);
+            ToolbarItems.Add(spaceView);
         }
 
         /// <summary>
