@@ -33,22 +33,22 @@ namespace Belvotix.Mobile.View
         {
             ToolbarItems.Clear();
 
-            ToolbarItem AppicbItem = new ToolbarItem
+            ToolbarItem logo = new ToolbarItem
             {
                 Icon = pubClass.GetNameApp.BaseAppIcon,
                 Priority = 1
             };
 
-            ToolbarItems.Add(AppicbItem);
+            ToolbarItems.Add(logo);
 
             ToolbarItems.Add(new ToolbarItem(Settings.NumItems.ToString(), "b" + Settings.NumItems.ToString() + ".png", async () => await Navigation.PushAsync(new ViewCart()), 0, 0));
 
-            ToolbarItem spicbItem = new ToolbarItem
+            ToolbarItem spaceView = new ToolbarItem
             {
                 Icon = "space64.png",
                 Priority = 0
             };
-            ToolbarItems.Add(spicbItem);
+            ToolbarItems.Add(spaceView);
 
         }
 

@@ -49,22 +49,22 @@ namespace Belvotix.Mobile.View
         {
             ToolbarItems.Clear();
 
-            var titleItem = new ToolbarItem
+            var logo = new ToolbarItem
             {
                 Icon = pubClass.GetNameApp.BaseAppIcon,
                 Priority = 1,
             };
-            ToolbarItems.Add(titleItem);
+            ToolbarItems.Add(logo);
 
             // Set basket button
             ToolbarItems.Add(new ToolbarItem(Settings.NumItems.ToString(), "b" + Settings.NumItems + ".png", async () => { await Navigation.PushAsync(new ViewCart()); }, ToolbarItemOrder.Default, 0));
 
-            var right = new ToolbarItem
+            var spaceView = new ToolbarItem
             {
                 Icon = "space64.png",
                 Priority = 0,
             };
-            ToolbarItems.Add(right);
+            ToolbarItems.Add(spaceView);
         }
 
         public async void LoadViewPayTypes()
