@@ -64,24 +64,24 @@ namespace Belvotix.Mobile.View
         {
             this.ToolbarItems.Clear();
 
-            ToolbarItem tbi1 = new ToolbarItem
+            ToolbarItem logo = new ToolbarItem
             {
-                Icon = (FileImageSource)pubClass.GetNameApp.BaseAppIcon,
+                Icon = pubClass.GetNameApp.BaseAppIcon,
                 Priority = 1,
             };
-            this.ToolbarItems.Add(tbi1);
+            this.ToolbarItems.Add(logo);
 
             this.ToolbarItems.Add(new ToolbarItem(Settings.NumItems.ToString(), "b" + Settings.NumItems.ToString() + ".png", async () =>
             {
                 await Navigation.PushAsync(new ViewCart());
             }));
 
-            ToolbarItem tbi2 = new ToolbarItem
+            ToolbarItem spaceView = new ToolbarItem
             {
-                Icon = (FileImageSource)"space64.png",
+                Icon = "space64.png",
                 Priority = 0,
             };
-            this.ToolbarItems.Add(tbi2);
+            this.ToolbarItems.Add(spaceView);
 
         }
 
@@ -254,13 +254,13 @@ namespace Belvotix.Mobile.View
         private async void btnOrderRate_Tapped(object sender, EventArgs e)
         {
             StackLayout layout = (StackLayout)((Image)sender).Parent;
-            Label lblCode = (Label)layout.FindByName("lblIsRate");
+            Label lblIsRate = (Label)layout.FindByName("lblIsRate");
             Label lblOid = (Label)layout.FindByName("lblCode");
 
             // The tapped order's id is saved before leaving for the rating page, so that
             // OnAppearing can scroll back to it on return.
             Settings.OrderPosition = lblOid.Text;
-            if (lblCode.Text.Trim().ToLower() == "true")
+            if (lblIsRate.Text.Trim().ToLower() == "true")
                 await Navigation.PushAsync(new OrderRate(lblOid.Text.Trim().ToLower().Replace("bro-", "")));
         }
 
