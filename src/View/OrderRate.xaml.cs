@@ -46,24 +46,24 @@ namespace Belvotix.Mobile.View
         {
             this.ToolbarItems.Clear();
 
-            ToolbarItem tbAccount = new ToolbarItem
+            ToolbarItem logo = new ToolbarItem
             {
                 Icon = pubClass.GetNameApp.BaseAppIcon,
                 Priority = 1
             };
 
-            this.ToolbarItems.Add(tbAccount);
+            this.ToolbarItems.Add(logo);
 
             this.ToolbarItems.Add(new ToolbarItem(Belvotix.Mobile.Helpers.Settings.NumItems.ToString(), "b" + Belvotix.Mobile.Helpers.Settings.NumItems.ToString() + ".png", async () => {
                 await Navigation.PushAsync(new ViewCart()); }, ToolbarItemOrder.Default, 0));
 
-            ToolbarItem tbSpace = new ToolbarItem
+            ToolbarItem spaceView = new ToolbarItem
             {
                 Icon = "space64.png",
                 Priority = 0
             };
 
-            this.ToolbarItems.Add(tbSpace);
+            this.ToolbarItems.Add(spaceView);
         }
 
         /// <summary>
