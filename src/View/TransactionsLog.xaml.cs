@@ -54,8 +54,8 @@ namespace Belvotix.Mobile.View
         private void SetToolbarItems()
         {
             ToolbarItems.Clear();
-            var tlBtn = new ToolbarItem { Icon = pubClass.GetNameApp.BaseAppIcon, Priority = 1 };
-            ToolbarItems.Add(tlBtn);
+            var logo = new ToolbarItem { Icon = pubClass.GetNameApp.BaseAppIcon, Priority = 1 };
+            ToolbarItems.Add(logo);
 
 
             ToolbarItems.Add(new ToolbarItem(Settings.NumItems.ToString(), "b" + Settings.NumItems.ToString() + ".png", async () =>
@@ -63,8 +63,8 @@ namespace Belvotix.Mobile.View
                 await Navigation.PushAsync(new ViewCart());
             }, ToolbarItemOrder.Default, 0));
 
-            var tlLine = new ToolbarItem { Icon = "space64.png", Priority = 0 };
-            ToolbarItems.Add(tlLine);
+            var spaceView = new ToolbarItem { Icon = "space64.png", Priority = 0 };
+            ToolbarItems.Add(spaceView);
         }
 
         /// <summary>
