@@ -47,13 +47,13 @@ namespace Belvotix.Mobile.View
         {
             ToolbarItems.Clear();
 
-            ToolbarItem addToolBarItem = new ToolbarItem
+            ToolbarItem logo = new ToolbarItem
             {
                 Icon = pubClass.GetNameApp.BaseAppIcon,
                 Priority = 1
 
             };
-            ToolbarItems.Add(addToolBarItem);
+            ToolbarItems.Add(logo);
 
 
             this.ToolbarItems.Add(new ToolbarItem(Settings.NumItems.ToString(),
@@ -62,11 +62,11 @@ namespace Belvotix.Mobile.View
                                              await Navigation.PushAsync(new ViewCart());
                                          }));
 
-            ToolbarItem widthToolBarItem = new ToolbarItem();
+            ToolbarItem spaceView = new ToolbarItem();
 
-            widthToolBarItem.Icon = "space64.png";
-            widthToolBarItem.Priority = 0;
-            ToolbarItems.Add(widthToolBarItem);
+            spaceView.Icon = "space64.png";
+            spaceView.Priority = 0;
+            ToolbarItems.Add(spaceView);
 
 
         }
