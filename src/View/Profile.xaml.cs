@@ -59,24 +59,24 @@ namespace Belvotix.Mobile.View
         private void SetToolbarItems()
         {
             ToolbarItems.Clear();
-            var baseApp = new ToolbarItem
+            var logo = new ToolbarItem
             {
                 Icon = pubClass.GetNameApp.BaseAppIcon,
                 Priority = 1,
             };
-            ToolbarItems.Add(baseApp);
+            ToolbarItems.Add(logo);
 
             ToolbarItems.Add(new ToolbarItem(Settings.NumItems.ToString(), "b" + Settings.NumItems.ToString() + ".png", async () =>
             {
                 await Navigation.PushAsync(new ViewCart());
             }));
 
-            var im = new ToolbarItem()
+            var spaceView = new ToolbarItem()
             {
                 Icon = "space64.png",
                 Priority = 0
             };
-            ToolbarItems.Add(im);
+            ToolbarItems.Add(spaceView);
         }
         /// <summary>
         /// lblGender is a hidden label that holds the chosen gender as the text "true" or "false";
