@@ -41,7 +41,7 @@ namespace Belvotix.Mobile.View
             ToolbarItems.Add(
               new ToolbarItem
               {
-                  Icon = (FileImageSource)pubClass.GetNameApp.BaseAppIcon,
+                  Icon = pubClass.GetNameApp.BaseAppIcon,
                   Priority = 1
               });
             ToolbarItems.Add(new ToolbarItem(Settings.NumItems.ToString(), "b" + Settings.NumItems.ToString() + ".png", async () =>
@@ -51,7 +51,7 @@ namespace Belvotix.Mobile.View
             ToolbarItems.Add(
               new ToolbarItem
               {
-                  Icon = (FileImageSource)"space64.png",
+                  Icon = "space64.png",
                   Priority = 0
               });
         }
