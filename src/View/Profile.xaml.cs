@@ -224,9 +224,9 @@ namespace Belvotix.Mobile.View
         /// </summary>
         private void ddlState_SelectedIndexChanged(object sender, EventArgs e)
         {
-            ProvinceModel provId = ddlState.SelectedItem as ProvinceModel;
+            ProvinceModel province = ddlState.SelectedItem as ProvinceModel;
 
-            LoadCiteis(provId.ProvinceId.ToString());
+            LoadCiteis(province.ProvinceId.ToString());
         }
         private async void btnSaveCity_Clicked(object sender, EventArgs e)
         {
@@ -235,16 +235,16 @@ namespace Belvotix.Mobile.View
             {
                 try
                 {
-                    ProvinceModel provId = ddlState.SelectedItem as ProvinceModel;
-                    CityModel cityId = ddlCity.SelectedItem as CityModel;
+                    ProvinceModel province = ddlState.SelectedItem as ProvinceModel;
+                    CityModel city = ddlCity.SelectedItem as CityModel;
 
                     SetCityModel model = new SetCityModel()
                     {
                         Token = pubClass.GetToken.BaseApiToken,
                         MemId = long.Parse(Settings.MemberId),
 
-                        ProvinceId = provId.ProvinceId,
-                        CityId = cityId.CityId
+                        ProvinceId = province.ProvinceId,
+                        CityId = city.CityId
                     };
 
                     // The page is locked only for the request itself; the catch below unlocks it
@@ -273,8 +273,8 @@ namespace Belvotix.Mobile.View
                     // "116", so a failed save leaves the local choice as it was.
                     if (resReg[0].status == "116") // ثبت با موفقیت انجام شد
                     {
-                        Settings.ProvinceId = provId.ProvinceId.ToString();
-                        Settings.CityId = cityId.CityId.ToString();
+                        Settings.ProvinceId = province.ProvinceId.ToString();
+                        Settings.CityId = city.CityId.ToString();
                         MyAlertsForm md = new MyAlertsForm("پیام:", "اطلاعات با موفقیت ذخیره شد.", "ادامه ...", "done");
                         await PopupNavigation.Instance.PushAsync(md, true);
                         // After a successful save the app opens MainPage modally on top of this
