@@ -19,7 +19,7 @@ namespace Belvotix.Mobile.View
         /// </summary>
         public List<ProfileModel> profile;
         public List<ProvinceModel> Provinces;
-        public List<CityModel> Citeis;
+        public List<CityModel> Cities;
         public List<ResultsModel> resReg;
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace Belvotix.Mobile.View
         }
         /// <summary>
         /// Selecting an index here raises ddlState_SelectedIndexChanged, which also calls
-        /// LoadCiteis, so the city list for the saved province is requested twice.
+        /// LoadCities, so the city list for the saved province is requested twice.
         /// </summary>
         public async void LoadProvinces()
         {
@@ -162,7 +162,7 @@ namespace Belvotix.Mobile.View
                             if (Provinces[x].ProvinceId == int.Parse(Settings.ProvinceId.Trim()))
                             {
                                 ddlState.SelectedIndex = x;
-                                LoadCiteis(Settings.ProvinceId);
+                                LoadCities(Settings.ProvinceId);
                             }
                         }
                     }
@@ -181,23 +181,23 @@ namespace Belvotix.Mobile.View
         /// stateId is passed to the service as text; callers use either the stored province id or
         /// the picked province's id.
         /// </summary>
-        public async void LoadCiteis(string stateId)
+        public async void LoadCities(string stateId)
         {
             try
             {
-                Citeis = await _userServices.GetCityListAsync(stateId);
-                ddlCity.ItemsSource = Citeis;
+                Cities = await _userServices.GetCityListAsync(stateId);
+                ddlCity.ItemsSource = Cities;
                 // A bad stored city id is ignored here so the city list stays usable without a
                 // selection.
                 try
                 {
                     if (Settings.CityId.Trim().Length != 0)
                     {
-                        if (Citeis.Count != 0)
+                        if (Cities.Count != 0)
                         {
-                            for (int x = 0; x < Citeis.Count; x++)
+                            for (int x = 0; x < Cities.Count; x++)
                             {
-                                if (Citeis[x].CityId == int.Parse(Settings.CityId.Trim()))
+                                if (Cities[x].CityId == int.Parse(Settings.CityId.Trim()))
                                 {
                                     ddlCity.SelectedIndex = x;
                                 }
@@ -226,7 +226,7 @@ namespace Belvotix.Mobile.View
         {
             ProvinceModel province = ddlState.SelectedItem as ProvinceModel;
 
-            LoadCiteis(province.ProvinceId.ToString());
+            LoadCities(province.ProvinceId.ToString());
         }
         private async void btnSaveCity_Clicked(object sender, EventArgs e)
         {

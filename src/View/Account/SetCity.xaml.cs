@@ -14,7 +14,7 @@ namespace Belvotix.Mobile.View.Account
     public partial class SetCity : ContentPage
     {
         public List<ProvinceModel> Provinces;
-        public List<CityModel> Citeis;
+        public List<CityModel> Cities;
         public List<ResultsModel> resReg;
         private string mobile = "";
         private readonly UserServices _userServices;
@@ -59,12 +59,12 @@ namespace Belvotix.Mobile.View.Account
         }
 
 
-        public async void LoadCiteis(string stateId)
+        public async void LoadCities(string stateId)
         {
             try
             {
-                Citeis = await _userServices.GetCityListAsync(stateId);
-                ddlCity.ItemsSource = Citeis;
+                Cities = await _userServices.GetCityListAsync(stateId);
+                ddlCity.ItemsSource = Cities;
             }
             catch
             {
@@ -80,7 +80,7 @@ namespace Belvotix.Mobile.View.Account
             ProvinceModel itm = ddlState.SelectedItem as ProvinceModel;
             // Each province change replaces the city list, so a city from the previous province
             // cannot stay selected against the new one.
-            LoadCiteis(itm.ProvinceId.ToString());
+            LoadCities(itm.ProvinceId.ToString());
         }
 
         private async void btnSaveCity_Clicked(object sender, EventArgs e)
