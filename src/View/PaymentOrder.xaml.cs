@@ -15,7 +15,7 @@ namespace Belvotix.Mobile.View
     {
         private readonly RendatiaServices _rendatiaServices = new RendatiaServices();
         public List<ViewPayTypesModel> PayTypes;
-        public List<SubmitDiscountModel> sd;
+        public List<SubmitDiscountModel> discount;
         public List<ResultsModel> resReg;
 
         public PaymentOrder(string amount)
@@ -99,11 +99,11 @@ namespace Belvotix.Mobile.View
                 try
                 {
                     // get list
-                    sd = await _rendatiaServices.GetSubmitDiscountAsync(tbTakhfifCode.Text.Trim(), Settings.MemberId);
+                    discount = await _rendatiaServices.GetSubmitDiscountAsync(tbTakhfifCode.Text.Trim(), Settings.MemberId);
 
-                    Settings.Did = sd[0].DId;
+                    Settings.Did = discount[0].DId;
 
-                    lblAmount.Text = pubClass.En2Fa(sd[0].DisCount) + " تومان";
+                    lblAmount.Text = pubClass.En2Fa(discount[0].DisCount) + " تومان";
                 }
                 catch
                 {
