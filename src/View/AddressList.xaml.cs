@@ -93,11 +93,11 @@ namespace Belvotix.Mobile.View
             // The tapped trash image sits in a StackLayout whose parent row holds the hidden
             // lblCode label; FindByName from that inner layout depends on the template's name
             // scope, so moving the image or label in the XAML breaks this lookup.
-            Label i = ((StackLayout)((Image)sender).Parent).FindByName<Label>("lblCode");
-            if (i.Text.Trim().Length != 0)
+            Label lblCode = ((StackLayout)((Image)sender).Parent).FindByName<Label>("lblCode");
+            if (lblCode.Text.Trim().Length != 0)
             {
                 // The popup receives the trimmed LId of the tapped row.
-                MyAlertsDeleteAddress myAlerts = new MyAlertsDeleteAddress(i.Text.Trim());
+                MyAlertsDeleteAddress myAlerts = new MyAlertsDeleteAddress(lblCode.Text.Trim());
                 await PopupNavigation.Instance.PushAsync(myAlerts);
             }
             else
@@ -109,8 +109,8 @@ namespace Belvotix.Mobile.View
 
         async void btnAddAddress_Clicked(object sender, EventArgs e)
         {
-            // The "list" marker is set before navigating so AddressMap can tell it was opened from
-            // this page; the constructor resets it to empty.
+            // The "list" marker is set before navigating so AddressAdd, reached through AddressMap,
+            // can tell it was opened from this page; the constructor resets it to empty.
             Settings.typePageAddAddress = "list";
             await Navigation.PushAsync(new AddressMap());
         }
