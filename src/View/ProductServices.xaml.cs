@@ -272,8 +272,8 @@ namespace Belvotix.Mobile.View
                                 }
                             }
                             // Shown with thousands separators, for example 12500 is shown as
-                            // "12,500" in Persian digits. Line 136 strips these separators when
-                            // parsing.
+                            // "12,500" in Persian digits. The Toggled handler strips these separators
+                            // when parsing.
                             lblAmount.Text = pubClass.En2Fa(amount.ToString("N0"));
                             };
 
