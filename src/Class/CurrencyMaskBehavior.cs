@@ -25,8 +25,8 @@ namespace Belvotix.Mobile.Class
 
         private void OnEntryTextChanged(object sender, TextChangedEventArgs args)
         {
-            // Empty, blank or non-numeric text is left alone and not formatted.
-            if (!String.IsNullOrWhiteSpace(args.NewTextValue) && decimal.TryParse(pubClass.Fa2En(args.NewTextValue), out _))
+            // Empty or blank text is left alone and not formatted.
+            if (!String.IsNullOrWhiteSpace(args.NewTextValue))
             {
                 string ttl = args.NewTextValue;
                 // Text that is not a number (a lone minus sign, a letter) is left alone too.
